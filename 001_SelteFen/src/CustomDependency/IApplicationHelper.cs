@@ -1,0 +1,10 @@
+namespace SelteFen.CustomDependency
+{
+    /// <summary>
+    /// Platform service that returns the installed app's version as text.
+    /// </summary>
+    public interface IApplicationHelper
+    {
+        string GetAppVersion();
+    }
+}

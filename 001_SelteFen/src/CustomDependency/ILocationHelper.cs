@@ -1,0 +1,12 @@
+namespace SelteFen.CustomDependency
+{
+    /// <summary>
+    /// Platform service that reports GPS status and opens the GPS setting.
+    /// </summary>
+    public interface ILocationHelper
+    {
+        bool IsGPSEnable();
+
+        void OpenGPS();
+    }
+}

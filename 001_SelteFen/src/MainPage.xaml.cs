@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace SelteFen
+{
+    public partial class MainPage : ContentPage
+    {
+        public MainPage()
+        {
+        }
+
+    }
+}

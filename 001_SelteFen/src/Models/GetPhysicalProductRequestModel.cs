@@ -1,0 +1,9 @@
+namespace SelteFen.Models
+{
+    /// <summary>
+    /// Sends only the common request fields.
+    /// </summary>
+    public class GetPhysicalProductRequestModel : BaseRequestModel
+    {
+    }
+}

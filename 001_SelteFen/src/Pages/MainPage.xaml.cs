@@ -1,0 +1,138 @@
+using System;
+using SelteFen.Localization;
+using SelteFen.Models;
+using SelteFen.Provider;
+using SelteFen.Resources;
+using SelteFen.Utility;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace SelteFen.Pages
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class MainPage : ContentPage
+    {
+        ServiceManager<GetPhysicalStockResponseModel> manager = new ServiceManager<GetPhysicalStockResponseModel>();
+        bool warningFlag = true;
+        public MainPage()
+        {
+            InitializeComponent();
+
+            // These shared values are reset every time the home page is constructed, not only on
+            // first launch.
+            Constraints.BackPressFlag = true;
+            Constraints.LastTime = 600;
+            Constraints.SleepSeconds = 0;
+
+            if (Constraints.Language == "Arabic")
+            {
+                // Rotating 180 degrees about the Y axis with zero duration mirrors the whole
+                // layout and its tiles at once for Arabic, with no visible animation.
+                rltvLayout.RotateYTo(180, 0, null);
+            }
+
+            if (Device.RuntimePlatform == Device.iOS)
+            {
+                // An empty back title makes pages pushed from here show only the back arrow on
+                // iOS.
+                NavigationPage.SetBackButtonTitle(this, "");
+
+                if (Constraints.Language == "Arabic")
+                {
+                    NavigationPage.SetTitleIcon(this, "toolbarArabic-44@2x.png");
+                }
+                else
+                {
+                    NavigationPage.SetTitleIcon(this, "toolbar-44@2x.png");
+                }
+            }
+
+            // Loading is switched off once the page is built; each tile handler switches it on
+            // before navigating.
+            UIHelper.SetLoading(false);
+        }
+
+        protected override async void OnAppearing()
+        {
+            base.OnAppearing();
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+        }
+
+        /// <summary>
+        /// A true flag means the session timed out and the user may choose to continue; false means
+        /// a one-time code timed out and only an acknowledgement is offered.
+        /// </summary>
+        public async void DisplayFunction(bool flag)
+        {
+            if (flag)
+            {
+                var action = await DisplayAlert(AppResources.warningInfo, AppResources.warningTimeout, AppResources.warningAccept, AppResources.warningDecline);
+                // DisplayAlert returns false for the decline button. Declining replaces the
+                // application root with a new login page, discarding this navigation stack.
+                if (!action)
+                {
+                    Application.Current.MainPage = new NavigationPage(new LoginPage());
+                }
+            }
+            else
+            {
+                await DisplayAlert(AppResources.warningInfo, AppResources.warningOTPTimeout, AppResources.warningOk);
+            }
+        }
+
+        async void OnConsignOrder(object sender, EventArgs args)
+        {
+            await SelteFen.Utility.UIHelper.SetLoading(true);
+            await Navigation.PushAsync(new ConsignOrderNewPage());
+        }
+
+        async void OnSaleOrder(object sender, EventArgs args)
+        {
+            await SelteFen.Utility.UIHelper.SetLoading(true);
+
+            try
+            {
+                var o = new GetPhysicalStockRequestModel();
+
+                o.DealerCode = Constraints.Session.DealerCode;
+                o.DistributorCode = Constraints.Session.DistributorCode;
+                o.LanguageCode = Functions.LanguageCode();
+                o.Latitude = 0;
+                o.Longitude = 0;
+                o.Password = Constraints.Session.Password;
+                o.ReserveInfo = "";
+                o.TerminalCode = Constraints.Session.TerminalCode;
+                o.TerminalSerialNumber = Constraints.Session.TerminalSerialNumber;
+                o.TraceNo = 0;
+                o.TrackId = new Guid();
+                var date2 = DateTime.Now;
+                o.TransactionDateTime = Functions.DateTimeToStringConverter(date2, false);
+
+                // The sale order page is pushed only after the stock request completes. If the
+                // request throws, the exception is caught and no page is pushed.
+                var result = await manager.Post<GetPhysicalStockRequestModel>("GetPhysicalStock", o, Constraints.BaseServiceEndpoint);
+
+                await Navigation.PushAsync(new SaleOrderPage(result));
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+
+        async void OnReturnConsignOrder(object sender, EventArgs args)
+        {
+            await SelteFen.Utility.UIHelper.SetLoading(true);
+            await Navigation.PushAsync(new ReturnConsignOrderPage());
+        }
+
+        async void OnReport(object sender, EventArgs args)
+        {
+            await UIHelper.SetLoading(true);
+            await Navigation.PushAsync(new ReportsPage());
+        }
+    }
+}

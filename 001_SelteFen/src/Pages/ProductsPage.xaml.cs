@@ -1,0 +1,50 @@
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using SelteFen.Models;
+using SelteFen.Resources;
+using SelteFen.Utility;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace SelteFen.Pages
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ProductsPage : ContentPage
+    {
+        readonly IList<ProductModel> model = new ObservableCollection<ProductModel>();
+        public ProductsPage()
+        {
+            InitializeComponent();
+
+            CreateProductList();
+            // The collection itself is the binding context, because the ListView binds its
+            // ItemsSource to ".".
+            BindingContext = model;
+
+            if (Constraints.Language == "Arabic")
+            {
+                // Rotating the page 180 degrees about its vertical axis mirrors the layout, so the
+                // two columns swap sides for Arabic. The animation is not awaited.
+                this.RotateYTo(180);
+            }
+
+            UIHelper.SetLoading(false);
+        }
+        void CreateProductList()
+        {
+            TextAlignment listHorizontalTextAlignment = TextAlignment.Center;
+            // The first row is the header, with localized labels. Each column takes half the
+            // device width, and each row is a fifteenth of the device height, e.g. 900 / 15 = 60.
+            model.Add(new ProductModel { ListHorizontalTextAlignment = listHorizontalTextAlignment, ItemRight = AppResources.lblDiscountRate, ItemLeft = AppResources.lblProductName, ListItemHeight = Constraints.DeviceHeight / 15, ListItemWidth = Constraints.DeviceWidth / 2 });
+            model.Add(new ProductModel { ListHorizontalTextAlignment = listHorizontalTextAlignment, ItemRight = "%21", ItemLeft = "iPhone 5S", ListItemHeight = Constraints.DeviceHeight / 15, ListItemWidth = Constraints.DeviceWidth / 2 });
+            model.Add(new ProductModel { ListHorizontalTextAlignment = listHorizontalTextAlignment, ItemRight = "%9", ItemLeft = "Seagate HDD 500 GB", ListItemHeight = Constraints.DeviceHeight / 15, ListItemWidth = Constraints.DeviceWidth / 2 });
+            model.Add(new ProductModel { ListHorizontalTextAlignment = listHorizontalTextAlignment, ItemRight = "%13", ItemLeft = "Samsung OLED 40' TV", ListItemHeight = Constraints.DeviceHeight / 15, ListItemWidth = Constraints.DeviceWidth / 2 });
+        }
+        void OnItemSelected(object sender, ItemTappedEventArgs e)
+        {
+            if (e == null)
+                return;
+            ((ListView)sender).SelectedItem = null;
+        }
+    }
+}
