@@ -15,6 +15,50 @@ namespace SelteFen.Droid {
             global::Android.Runtime.ResourceIdManager.UpdateIdValues();
         }
 
+        public partial class Drawable {
+            
+            // aapt resource value: 0x7f020000
+            public const int EV_Stepper_Box = 2130837504;
+            
+            // aapt resource value: 0x7f020001
+            public const int customCursor = 2130837505;
+            
+            // aapt resource value: 0x7f020002
+            public const int editTextBackground = 2130837506;
+            
+            // aapt resource value: 0x7f020003
+            public const int icon = 2130837507;
+            
+            // aapt resource value: 0x7f020004
+            public const int listSelectorColor = 2130837508;
+            
+            // aapt resource value: 0x7f020005
+            public const int search_edittext = 2130837509;
+            
+            static Drawable() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Drawable() {
+            }
+        }
+        
+        public partial class Layout {
+            
+            // aapt resource value: 0x7f040000
+            public const int Tabbar = 2130968576;
+            
+            // aapt resource value: 0x7f040001
+            public const int Toolbar = 2130968577;
+            
+            static Layout() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Layout() {
+            }
+        }
+        
         public partial class Styleable {
             
             public static int[] ActionBar = new int[] {

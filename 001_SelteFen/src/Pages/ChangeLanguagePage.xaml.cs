@@ -233,7 +233,7 @@ namespace SelteFen.Pages
             }
         }
 
-        private void onCheckedArabic(object sender, SelectedItemChangedEventArgs e)
+        private void onCheckedArabic(object sender, EventArgs e)
         {
             if (Xamarin.Forms.Device.RuntimePlatform == "iOS")
             {
@@ -259,7 +259,7 @@ namespace SelteFen.Pages
                 }
             }
         }
-        private void onCheckedEnglish(object sender, SelectedItemChangedEventArgs e)
+        private void onCheckedEnglish(object sender, EventArgs e)
         {
             if (Xamarin.Forms.Device.RuntimePlatform == "iOS")
             {

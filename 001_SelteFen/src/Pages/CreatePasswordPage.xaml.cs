@@ -253,15 +253,15 @@ namespace SelteFen.Pages
 		{
 			
 		}
-		private void OnVerificationCodeCompleted(object sender, TextChangedEventArgs e)
+		private void OnVerificationCodeCompleted(object sender, EventArgs e)
 		{
 			entryPassword.Focus();
 		}
-		private void OnPasswordCompleted(object sender, TextChangedEventArgs e)
+		private void OnPasswordCompleted(object sender, EventArgs e)
 		{
 			entryRePassword.Focus();
 		}
-		private void OnRePasswordCompleted(object sender, TextChangedEventArgs e)
+		private void OnRePasswordCompleted(object sender, EventArgs e)
 		{
 
 		}

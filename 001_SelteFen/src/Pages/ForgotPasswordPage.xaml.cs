@@ -101,15 +101,15 @@ namespace SelteFen.Pages
         /// The Next key moves focus from the teller code to the username, and then to the phone
         /// number.
         /// </summary>
-        private void OnTellercodeCompleted(object sender, TextChangedEventArgs e)
+        private void OnTellercodeCompleted(object sender, EventArgs e)
         {
             entryUserName.Focus();
         }
-        private void OnUsernameCompleted(object sender, TextChangedEventArgs e)
+        private void OnUsernameCompleted(object sender, EventArgs e)
         {
             entryPhoneNumber.Focus();
         }
-        private void OnPhoneNumberCompleted(object sender, TextChangedEventArgs e)
+        private void OnPhoneNumberCompleted(object sender, EventArgs e)
         {
         }
     }

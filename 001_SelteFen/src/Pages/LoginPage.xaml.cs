@@ -517,12 +517,12 @@ namespace SelteFen.Pages
         /// <summary>
         /// Return key moves focus through terminal, teller, user name and password, in that order.
         /// </summary>
-        void OnTerminalCodeCompleted(object sender, TextChangedEventArgs e)
+        void OnTerminalCodeCompleted(object sender, EventArgs e)
         {
             entryTellerCode.Focus();
         }
 
-        void OnTellercodeCompleted(object sender, TextChangedEventArgs e)
+        void OnTellercodeCompleted(object sender, EventArgs e)
         {
             // FocusFlag is set before Focus() on the user name and password entries, but not on
             // the teller entry.
@@ -530,13 +530,13 @@ namespace SelteFen.Pages
             entryUserName.Focus();
         }
 
-        void OnUsernameCompleted(object sender, TextChangedEventArgs e)
+        void OnUsernameCompleted(object sender, EventArgs e)
         {
             entryPassword.FocusFlag = true;
             entryPassword.Focus();
         }
 
-        void OnPasswordCompleted(object sender, TextChangedEventArgs e)
+        void OnPasswordCompleted(object sender, EventArgs e)
         {
         }
         #endregion

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using SelteFen.Models;
 using SelteFen.Provider;
 using SelteFen.Utility;
@@ -14,6 +15,29 @@ namespace SelteFen.Pages
         /// Typed for the physical stock response and used only by the sale order handler.
         /// </summary>
         ServiceManager<GetPhysicalStockResponseModel> manager;
+        private Image imgMenuHeader;
+        private Label lblUserName;
+        private StackLayout stkMenu;
+        private Label lblGeneral;
+        private StackLayout stkConsignOrder;
+        private Label lblConsignOrder;
+        private StackLayout stkSaleOrder;
+        private Label lblSaleOrder;
+        private StackLayout stkReturnConsignOrder;
+        private Label lblReturnConsignOrder;
+        private StackLayout stkSettings;
+        private Label lblSettings;
+        private StackLayout stkReports;
+        private Label lblReports;
+        private StackLayout stkCustomerCare;
+        private Label lblCustomerCare;
+        private StackLayout stkFeedback;
+        private Label lblFeedback;
+        private StackLayout stkSurvey;
+        private Label lblSurvey;
+        private StackLayout stkLogout;
+        private Label lblLogout;
+
         protected override async void OnAppearing()
         {
             base.OnAppearing();
@@ -112,6 +136,130 @@ namespace SelteFen.Pages
 
             }
         }
+
+        #region Layout
+        private void InitializeComponent()
+        {
+            var menuLayout = new RelativeLayout();
+
+            imgMenuHeader = new Image
+            {
+                Source = "menuheader.png",
+                Aspect = Aspect.Fill
+            };
+            AddToLayout(menuLayout, imgMenuHeader, 0.3, 0);
+
+            lblUserName = new Label
+            {
+                TextColor = Color.Black,
+                HorizontalTextAlignment = TextAlignment.Center,
+                FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
+                VerticalOptions = LayoutOptions.CenterAndExpand,
+                HorizontalOptions = LayoutOptions.CenterAndExpand
+            };
+            AddToLayout(menuLayout, lblUserName, 0.1, 0.2);
+
+            stkMenu = CreateMenuItem("lblMainMenu", out lblGeneral);
+            AddToLayout(menuLayout, stkMenu, 0.07, 0.3);
+            AddSeparator(menuLayout);
+
+            stkConsignOrder = CreateMenuItem("lblConsignOrder", out lblConsignOrder);
+            AddToLayout(menuLayout, stkConsignOrder, 0.07, 0.37);
+            AddSeparator(menuLayout);
+
+            stkSaleOrder = CreateMenuItem("lblSaleOrder", out lblSaleOrder);
+            AddToLayout(menuLayout, stkSaleOrder, 0.07, 0.44);
+            AddSeparator(menuLayout);
+
+            stkReturnConsignOrder = CreateMenuItem("lblReturnConsignOrder", out lblReturnConsignOrder);
+            AddToLayout(menuLayout, stkReturnConsignOrder, 0.07, 0.51);
+            AddSeparator(menuLayout);
+
+            stkSettings = CreateMenuItem("lblSettings", out lblSettings);
+            AddToLayout(menuLayout, stkSettings, 0.07, 0.58);
+            AddSeparator(menuLayout);
+
+            stkReports = CreateMenuItem("lblReports", out lblReports);
+            AddToLayout(menuLayout, stkReports, 0.07, 0.65);
+            AddSeparator(menuLayout);
+
+            stkCustomerCare = CreateMenuItem("lblCustomerCare", out lblCustomerCare);
+            AddToLayout(menuLayout, stkCustomerCare, 0.07, 0.72);
+            AddSeparator(menuLayout);
+
+            stkFeedback = CreateMenuItem("lblFeedback", out lblFeedback);
+            AddToLayout(menuLayout, stkFeedback, 0.07, 0.79);
+
+            stkSurvey = CreateMenuItem("lblSurvey", out lblSurvey);
+            AddToLayout(menuLayout, stkSurvey, 0.07, 0.86);
+            AddSeparator(menuLayout);
+
+            stkLogout = CreateMenuItem("lblLogout", out lblLogout);
+            AddToLayout(menuLayout, stkLogout, 0.07, 0.93);
+
+            Content = new StackLayout
+            {
+                Orientation = StackOrientation.Vertical,
+                Children = { menuLayout }
+            };
+        }
+
+        /// <summary>
+        /// The label is returned through out so the page keeps a field for each item's text,
+        /// separate from its tappable container.
+        /// </summary>
+        private static StackLayout CreateMenuItem(string textKey, out Label label)
+        {
+            label = new Label
+            {
+                Text = Translate(textKey),
+                TextColor = Color.Black,
+                VerticalOptions = LayoutOptions.CenterAndExpand,
+                VerticalTextAlignment = TextAlignment.Center,
+                FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label))
+            };
+
+            return new StackLayout
+            {
+                Orientation = StackOrientation.Horizontal,
+                Padding = new Thickness(40, 0, 0, 0),
+                Children = { label }
+            };
+        }
+
+        private static void AddToLayout(RelativeLayout layout, View view, double heightFactor, double yFactor)
+        {
+            // The view gets the full parent width, and its top and height scale with the parent
+            // height. For example, with a parent 800 high, yFactor 0.37 and heightFactor 0.07, the
+            // view sits at y = 296 and is 56 high.
+            layout.Children.Add(view,
+                Constraint.Constant(0),
+                Constraint.RelativeToParent(parent => parent.Height * yFactor),
+                Constraint.RelativeToParent(parent => parent.Width),
+                Constraint.RelativeToParent(parent => parent.Height * heightFactor));
+        }
+
+        /// <summary>
+        /// The separator is added without constraints, unlike the menu items placed through
+        /// AddToLayout.
+        /// </summary>
+        private static void AddSeparator(RelativeLayout layout)
+        {
+            ((ICollection<View>)layout.Children).Add(new BoxView
+            {
+                BackgroundColor = Color.FromHex("#D9D9D9"),
+                HeightRequest = 2,
+                HorizontalOptions = LayoutOptions.FillAndExpand
+            });
+        }
+
+        private static string Translate(string key)
+        {
+            // No service provider is passed, so the text lookup has to resolve the key without
+            // one.
+            return (string)((IMarkupExtension)new Localization.TranslateExtension { Text = key }).ProvideValue(null);
+        }
+        #endregion
 
         async void OnMenuClicked()
         {

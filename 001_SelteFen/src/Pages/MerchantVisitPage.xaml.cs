@@ -231,7 +231,7 @@ namespace SelteFen.Pages
             }
         }
 
-        void OnPickerSelectedValue(object sender, SelectionChangedEventArgs e)
+        void OnPickerSelectedValue(object sender, Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs e)
         {
 
             String _InGivenString= picker.SelectedValue.ToString();

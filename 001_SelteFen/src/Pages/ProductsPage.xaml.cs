@@ -40,7 +40,7 @@ namespace SelteFen.Pages
             model.Add(new ProductModel { ListHorizontalTextAlignment = listHorizontalTextAlignment, ItemRight = "%9", ItemLeft = "Seagate HDD 500 GB", ListItemHeight = Constraints.DeviceHeight / 15, ListItemWidth = Constraints.DeviceWidth / 2 });
             model.Add(new ProductModel { ListHorizontalTextAlignment = listHorizontalTextAlignment, ItemRight = "%13", ItemLeft = "Samsung OLED 40' TV", ListItemHeight = Constraints.DeviceHeight / 15, ListItemWidth = Constraints.DeviceWidth / 2 });
         }
-        void OnItemSelected(object sender, ItemTappedEventArgs e)
+        void OnItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
             if (e == null)
                 return;

@@ -344,7 +344,7 @@ namespace SelteFen.Pages
             // The submit image is swapped for its Arabic version.
             if (Language == "Arabic")
             {
-                RotateYTo(180);
+                this.RotateYTo(180);
                 nextPageBtn.Source = "submitArabic.png";
             }
 

@@ -131,7 +131,7 @@ namespace SelteFen.Pages
                         {
                             if (resultOrder.Status == 0)
                             {
-                                await DisplayAlert(Resources.AppResources.warningInfo, resultOrder.Message, Resources.AppResources.warningOk);
+                                await DisplayAlert(SelteFen.Resources.AppResources.warningInfo, resultOrder.Message, SelteFen.Resources.AppResources.warningOk);
                                 // Setting MainPage throws away the navigation stack, so there is
                                 // no need to pop this page.
                                 Application.Current.MainPage = new MasterPage(new MainPage());
@@ -143,12 +143,12 @@ namespace SelteFen.Pages
                                 // message, then returns to the previous page.
                                 if (resultOrder.ResponseCode == "DLR0094")
                                 {
-                                    await DisplayAlert(Resources.AppResources.warningInfo, Resources.AppResources.warningOutofArea, Resources.AppResources.warningOk);
+                                    await DisplayAlert(SelteFen.Resources.AppResources.warningInfo, SelteFen.Resources.AppResources.warningOutofArea, SelteFen.Resources.AppResources.warningOk);
                                     await Navigation.PopAsync();
                                 }
                                 else if (resultOrder.ResponseCode == "DLR0062")
                                 {
-                                    await DisplayAlert(Resources.AppResources.warningInfo, resultOrder.Message, Resources.AppResources.warningOk);
+                                    await DisplayAlert(SelteFen.Resources.AppResources.warningInfo, resultOrder.Message, SelteFen.Resources.AppResources.warningOk);
                                     await Navigation.PopAsync();
                                 }
                                 else if (resultOrder.ResponseCode == "9036")
@@ -158,7 +158,7 @@ namespace SelteFen.Pages
                                 }
                                 else
                                 {
-                                    await DisplayAlert(Resources.AppResources.warningInfo, resultOrder.Message, Resources.AppResources.warningOk);
+                                    await DisplayAlert(SelteFen.Resources.AppResources.warningInfo, resultOrder.Message, SelteFen.Resources.AppResources.warningOk);
                                 }
 
                                 // This check runs after the code-specific branch above. A USR code
@@ -174,14 +174,14 @@ namespace SelteFen.Pages
                         else
                         {
                             await UIHelper.SetLoading(false, "");
-                            await DisplayAlert(Resources.AppResources.warningInfo, Resources.AppResources.warningServiceConnection, Resources.AppResources.warningOk);
+                            await DisplayAlert(SelteFen.Resources.AppResources.warningInfo, SelteFen.Resources.AppResources.warningServiceConnection, SelteFen.Resources.AppResources.warningOk);
                         }
 
                     }
                     else
                     {
                         await UIHelper.SetLoading(false, "");
-                        await DisplayAlert(Resources.AppResources.warningInfo, result.Message, Resources.AppResources.warningOk);
+                        await DisplayAlert(SelteFen.Resources.AppResources.warningInfo, result.Message, SelteFen.Resources.AppResources.warningOk);
                         // Same session codes as the sale-order branch. They send the user back to
                         // login after the message is shown.
                         if (result.ResponseCode == "USR0001" || result.ResponseCode == "USR0006"
@@ -196,7 +196,7 @@ namespace SelteFen.Pages
                     // A null result means no usable reply came back. A generic connection message
                     // is shown instead of a server message.
                     await UIHelper.SetLoading(false, "");
-                    await DisplayAlert(Resources.AppResources.warningInfo, Resources.AppResources.warningServiceConnection, Resources.AppResources.warningOk);
+                    await DisplayAlert(SelteFen.Resources.AppResources.warningInfo, SelteFen.Resources.AppResources.warningServiceConnection, SelteFen.Resources.AppResources.warningOk);
                 }
             }
             catch (Exception ex)

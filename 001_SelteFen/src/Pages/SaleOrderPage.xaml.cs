@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 using SelteFen.CustomControls;
 using SelteFen.Models;
 using SelteFen.Utility;
-using SelteFen.Services;
 using SelteFen.Resources;
 using Plugin.Settings;
 using Plugin.Geolocator;

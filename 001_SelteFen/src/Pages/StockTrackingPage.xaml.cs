@@ -5,7 +5,6 @@ using System;
 using System.Text.RegularExpressions;
 using SelteFen.CustomControls;
 using SelteFen.Models;
-using SelteFen.Processors.Model;
 using SelteFen.Provider;
 using SelteFen.Utility;
 using ZXing.Mobile;

@@ -88,7 +88,7 @@ namespace SelteFen.Pages
         }
         async void OnMainPageTapped(object sender, EventArgs args)
         {
-            if (await DisplayAlert(Resources.AppResources.warningInfo, Resources.AppResources.warningExitSurvey, Resources.AppResources.warningAccept, Resources.AppResources.warningDecline))
+            if (await DisplayAlert(SelteFen.Resources.AppResources.warningInfo, SelteFen.Resources.AppResources.warningExitSurvey, SelteFen.Resources.AppResources.warningAccept, SelteFen.Resources.AppResources.warningDecline))
             {
                 // Replacing MainPage discards the whole modal stack rather than popping it.
                 Application.Current.MainPage = new MasterPage(new MainPage());

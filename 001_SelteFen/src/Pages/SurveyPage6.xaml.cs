@@ -196,7 +196,7 @@ namespace SelteFen.Pages
         // ask before leaving the survey and go back to the main page
         private async void OnMainPageTapped(object sender, EventArgs args)
         {
-            var accepted = await DisplayAlert(Resources.AppResources.warningInfo, Resources.AppResources.warningExitSurvey, Resources.AppResources.warningAccept, Resources.AppResources.warningDecline);
+            var accepted = await DisplayAlert(SelteFen.Resources.AppResources.warningInfo, SelteFen.Resources.AppResources.warningExitSurvey, SelteFen.Resources.AppResources.warningAccept, SelteFen.Resources.AppResources.warningDecline);
             if (accepted == true)
             {
                 // Replacing MainPage discards the whole modal survey stack. The Survey instance is

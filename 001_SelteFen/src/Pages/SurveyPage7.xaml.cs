@@ -3,7 +3,6 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SelteFen.Models;
-using SelteFen.ViewLogic;
 using SelteFen.Utility;
 using SelteFen.Resources;
 

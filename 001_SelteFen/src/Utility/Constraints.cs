@@ -233,7 +233,7 @@ namespace SelteFen.Utility
             return lang;
         }
 
-        public static string DateTimeToStringConverter(DateTime Time, bool Format)
+        public static string DateTimeToStringConverter(DateTime Time, bool Format = false)
         {
 
             string timeString = "";

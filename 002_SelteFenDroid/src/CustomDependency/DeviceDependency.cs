@@ -83,7 +83,7 @@ namespace SelteFen.Droid.CustomDependency
         /// </summary>
         public DeviceHelper GetDevice()
         {
-            var metrics = Resources.System.DisplayMetrics;
+            var metrics = Android.Content.Res.Resources.System.DisplayMetrics;
             var widthInDp = ConvertPixelsToDp(metrics.WidthPixels);
             var heightInDp = ConvertPixelsToDp(metrics.HeightPixels);
 
@@ -101,7 +101,7 @@ namespace SelteFen.Droid.CustomDependency
         {
             // Dividing by density turns pixels into dp, and the cast truncates. For example, 1080
             // px at density 2.625 gives 411 dp.
-            var dp = (int)((pixelValue) / Resources.System.DisplayMetrics.Density);
+            var dp = (int)((pixelValue) / Android.Content.Res.Resources.System.DisplayMetrics.Density);
             return dp;
         }
 

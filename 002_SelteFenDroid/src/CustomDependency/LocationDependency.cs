@@ -12,7 +12,6 @@ using SelteFen.Utility;
 using Xamarin.Forms;
 using AlertDialog = Android.App.AlertDialog;
 using SelteFen.CustomControls;
-using SelteFen.RestModel;
 using Acr.UserDialogs;
 using System.Net.Http;
 using SelteFen.Localization;

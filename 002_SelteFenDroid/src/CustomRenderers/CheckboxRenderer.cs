@@ -16,9 +16,9 @@ namespace SelteFen.Droid.CustomRenderers
     /// Renders the shared Checkbox as a native CheckBox and keeps IsChecked and Color in step with
     /// the model.
     /// </summary>
-    public class CheckboxRenderer : ViewRenderer<Checkbox, CheckBox>
+    public class CheckboxRenderer : ViewRenderer<Checkbox, Android.Widget.CheckBox>
     {
-        private CheckBox checkBox;
+        private Android.Widget.CheckBox checkBox;
 
         protected override void OnElementChanged(ElementChangedEventArgs<Checkbox> e)
         {
@@ -27,7 +27,7 @@ namespace SelteFen.Droid.CustomRenderers
 
 
             var model = e.NewElement;
-            checkBox = new CheckBox(Context);
+            checkBox = new Android.Widget.CheckBox(Context);
             checkBox.Tag = this;
             // A null property name applies every property, so the new box starts with the model's
             // checked state and tint.

@@ -31,11 +31,11 @@ namespace SelteFen.Droid.CustomRenderers
 
                 switch (frame.BorderType)
                 {
-                    case BorderType.Normal:
+                    case BorderType.All:
                         // Rounds all four corners by the same radius.
                         _normal.SetCornerRadius((float)frame.BorderRadius);
                         break;
-                    case BorderType.All_Corners:
+                    case BorderType.Top:
                         // Corner radii come as four x/y pairs: top-left, top-right, bottom-right,
                         // bottom-left. This case rounds only the two top corners.
                         _normal.SetCornerRadii(new[] {
@@ -56,7 +56,7 @@ namespace SelteFen.Droid.CustomRenderers
                             (float)frame.BorderRadius , (float) frame.BorderRadius,
                         });
                         break;
-                    case BorderType.Top_Left:
+                    case BorderType.TopLeft:
                         // Only the first pair, top-left, is rounded.
                         _normal.SetCornerRadii(new[] {
                             (float)frame.BorderRadius , (float) frame.BorderRadius, //-> for top 1
@@ -65,7 +65,7 @@ namespace SelteFen.Droid.CustomRenderers
                                 0, 0,
                         });
                         break;
-                    case BorderType.Top_Right:
+                    case BorderType.TopRight:
                         // Only the second pair, top-right, is rounded.
                         _normal.SetCornerRadii(new[] {
                                 0, 0,
@@ -74,7 +74,7 @@ namespace SelteFen.Droid.CustomRenderers
                                 0, 0,
                         });
                         break;
-                    case BorderType.Bottom_Left:
+                    case BorderType.BottomLeft:
                         _normal.SetCornerRadii(new[] {
                                 0, 0,
                                 0, 0,
@@ -82,7 +82,7 @@ namespace SelteFen.Droid.CustomRenderers
                                 0, 0
                         });
                         break;
-                    case BorderType.Bottom_Right:
+                    case BorderType.BottomRight:
                         _normal.SetCornerRadii(new[] {
                                 0, 0,
                                 0, 0,

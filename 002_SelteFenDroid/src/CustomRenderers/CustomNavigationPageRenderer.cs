@@ -16,7 +16,7 @@ namespace SelteFen.Droid.CustomRenderers
 
             // Reads NavigationPageRenderer's private _toolbar field by reflection. If the field is
             // not found, GetField returns null and GetValue throws.
-            var _toolbar = (Android.Support.V7.Widget.Toolbar)typeof(NavigationPageRenderer)
+            var _toolbar = (AndroidX.AppCompat.Widget.Toolbar)typeof(NavigationPageRenderer)
                     .GetField("_toolbar", System.Reflection.BindingFlags.NonPublic |
                     System.Reflection.BindingFlags.Instance)
                     .GetValue(this);

@@ -16,9 +16,9 @@ namespace SelteFen.Droid.CustomRenderers
     /// Shows a CustomRadioButton as a native Android RadioButton and keeps the native control in
     /// step with the model's IsChecked, Color and Text.
     /// </summary>
-    public class RadioButtonRenderer : ViewRenderer<CustomRadioButton, RadioButton>
+    public class RadioButtonRenderer : ViewRenderer<CustomRadioButton, Android.Widget.RadioButton>
     {
-        private RadioButton radioButton;
+        private Android.Widget.RadioButton radioButton;
         protected override void OnElementChanged(ElementChangedEventArgs<CustomRadioButton> e)
         {
             base.OnElementChanged(e);
@@ -26,7 +26,7 @@ namespace SelteFen.Droid.CustomRenderers
 
             // A new native control is built on every element change. Tag points back to this
             // renderer.
-            radioButton = new RadioButton(Context);
+            radioButton = new Android.Widget.RadioButton(Context);
             radioButton.Tag = this;
 
             // A null property name applies every property at once, so the new control starts with
@@ -88,7 +88,7 @@ namespace SelteFen.Droid.CustomRenderers
             }
         }
 
-        private class ClickListener : Java.Lang.Object, View.IOnClickListener
+        private class ClickListener : Java.Lang.Object, Android.Views.View.IOnClickListener
         {
             private CustomRadioButton _myCheckbox;
             public ClickListener(CustomRadioButton myCheckbox)
@@ -97,7 +97,7 @@ namespace SelteFen.Droid.CustomRenderers
 
             }
 
-            public void OnClick(View v)
+            public void OnClick(Android.Views.View v)
             {
                 // The model is toggled, not the view. The IsChecked change then comes back through
                 // OnElementPropertyChanged and sets the native Checked state.

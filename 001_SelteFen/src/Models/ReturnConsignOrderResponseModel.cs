@@ -1,0 +1,9 @@
+namespace SelteFen.Models
+{
+    /// <summary>
+    /// Carries only the common status, message and response code.
+    /// </summary>
+    public class ReturnConsignOrderResponseModel : BaseResponseModel
+    {
+    }
+}
