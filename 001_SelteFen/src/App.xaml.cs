@@ -5,10 +5,12 @@ using Com.OneSignal;
 using Com.OneSignal.Abstractions;
 using Newtonsoft.Json;
 using Plugin.Settings;
+using SelteFen.CustomDependency;
 using SelteFen.Localization;
 using SelteFen.Models;
 using SelteFen.Pages;
 using SelteFen.Provider;
+using SelteFen.Resources;
 using SelteFen.Utility;
 using Xamarin.Forms;
 
@@ -32,7 +34,20 @@ namespace SelteFen
             #endregion
 
 
-            DependencyService.Get<ILocalize>().SetCurrentCultureInfo();
+            // Start-up state the pages read, set once before the first page is built.
+            Constraints.Session = new SessionInfo();
+            Constraints.BaseServiceEndpoint = CrossSettings.Current.GetValueOrDefault("BaseServiceEndpoint", "http://127.0.0.1:5080/");
+            Constraints.ApplicationVersion = DependencyService.Get<IApplicationHelper>().GetAppVersion();
+            DeviceHelper device = DependencyService.Get<IDeviceHelper>().GetDevice();
+            Constraints.DeviceWidth = device.ScreenWidth;
+            Constraints.DeviceHeight = device.ScreenHeight;
+            Constraints.DeviceWidthPixel = device.ScreenWidthPixel;
+            Constraints.DeviceHeightPixel = device.ScreenHeightPixel;
+            Constraints.LoginBackgroundImage = Constraints.GetLoginBackGroundImage();
+
+            ILocalize localize = DependencyService.Get<ILocalize>();
+            AppResources.Culture = localize.SetCurrentCultureInfo();
+            localize.SetLocale(AppResources.Culture);
 
             string userInfo = CrossSettings.Current.GetValueOrDefault<string>("UserInfo");
             if (!string.IsNullOrEmpty(userInfo))

@@ -325,7 +325,9 @@ namespace SelteFen.Pages
                     Constraints.Language = "English";
                 }
             }
-            DependencyService.Get<ILocalize>().SetCurrentCultureInfo();
+            ILocalize localize = DependencyService.Get<ILocalize>();
+            AppResources.Culture = localize.SetCurrentCultureInfo();
+            localize.SetLocale(AppResources.Culture);
 
             await UIHelper.SetLoading(true, "");
 

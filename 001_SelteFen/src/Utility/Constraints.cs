@@ -43,7 +43,7 @@ namespace SelteFen.Utility
         /// </summary>
         public static bool[] SurveyNextFlag;
 
-        static string GetLoginBackGroundImage()
+        public static string GetLoginBackGroundImage()
         {
             string filename = "";
             // Only iOS picks an image by screen size. Android and every other platform share
