@@ -276,7 +276,7 @@ namespace Android.StandIn
                 return Field((string)type.GetProperty("Text")?.GetValue(element), null) + " suggestions: " + Escape(string.Join(" | ", ((IEnumerable)type.GetProperty("FilteredItems")?.GetValue(element) ?? new object[0]).Cast<object>()))
                     + " selected: " + Escape(type.GetProperty("SelectedValue")?.GetValue(element)?.ToString());
             if (type.GetProperty("SelectedDate")?.GetValue(element) is DateTime day)
-                return "{0}: calendar " + day.ToString("yyyy-MM-dd");
+                return "{0}: calendar " + day.ToString("yyyy-MM-dd") + " " + Month(element, day);
             if (type.GetProperty("IsChecked") is PropertyInfo isChecked)
             {
                 bool on = isChecked.GetValue(element) as bool? == true;
@@ -284,6 +284,15 @@ namespace Android.StandIn
                 return label == null ? "{0}: [" + (on ? "x" : " ") + "]" : "{0}: (" + (on ? "o" : " ") + ") " + Escape(label);
             }
             return tappable ? Show(Texts(element)) : null;
+        }
+
+        // The calendar's month of days: the selected day in brackets, a day outside MinDate..MaxDate as "-".
+        static string Month(Element calendar, DateTime day)
+        {
+            DateTime min = (DateTime)Property(calendar, "MinDate").GetValue(calendar), max = (DateTime)Property(calendar, "MaxDate").GetValue(calendar);
+            var days = Enumerable.Range(1, DateTime.DaysInMonth(day.Year, day.Month)).Select(d => new DateTime(day.Year, day.Month, d))
+                .Select(d => d == day.Date ? "[" + d.Day + "]" : d < min.Date || d > max.Date ? "-" : d.Day.ToString());
+            return "(" + day.ToString("yyyy-MM", CultureInfo.InvariantCulture) + ": " + string.Join(" ", days) + ")";
         }
 
         static string Field(string text, string placeholder) =>
