@@ -39,9 +39,9 @@ namespace SelteFen.Utility
         public static bool LoginRotateFlag { get; set; }
 
         /// <summary>
-        /// Holds one flag per survey step. It stays null until it is assigned.
+        /// Holds one flag per survey step, indexed 0-6 by SurveyPage1-7.
         /// </summary>
-        public static bool[] SurveyNextFlag;
+        public static bool[] SurveyNextFlag = new bool[7];
 
         public static string GetLoginBackGroundImage()
         {

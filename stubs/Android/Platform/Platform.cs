@@ -26,8 +26,12 @@ namespace Xamarin.Forms.Platform.Android
             application.NavigationProxy.Inner = this;
             application.PropertyChanged += (sender, e) =>
             {
+                // A new main page starts a new navigation model, so the modal pages over the old one go.
                 if (e.PropertyName == nameof(Application.MainPage))
+                {
+                    modals.Clear();
                     Refresh();
+                }
             };
             Current = this;
         }
