@@ -44,6 +44,7 @@ namespace SelteFen
             Constraints.DeviceWidthPixel = device.ScreenWidthPixel;
             Constraints.DeviceHeightPixel = device.ScreenHeightPixel;
             Constraints.LoginBackgroundImage = Constraints.GetLoginBackGroundImage();
+            Constraints.PageFlag = true;
 
             ILocalize localize = DependencyService.Get<ILocalize>();
             AppResources.Culture = localize.SetCurrentCultureInfo();

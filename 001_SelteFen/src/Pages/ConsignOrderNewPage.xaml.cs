@@ -54,6 +54,7 @@ namespace SelteFen.Pages
                 // OnCategoryChanged turns them back on.
                 pickerProCat.InputTransparent = true;
                 entrySearchBar.InputTransparent = true;
+                Constraints.BoxSeperator = new BoxView();
                 Constraints.BoxSeperator.IsVisible = false;
 
                 // Each new page gets a fresh shared basket list and basket layout, so earlier
@@ -125,8 +126,9 @@ namespace SelteFen.Pages
             pickerProCat.InputTransparent = false;
             entrySearchBar.InputTransparent = false;
             // The flag must be set before the text is changed, because that change raises
-            // OnSearchChanged, which consumes the flag and skips one pass.
-            flag = true;
+            // OnSearchChanged, which consumes the flag and skips one pass. Text that is already
+            // empty does not change, so the flag is not set then.
+            flag = entrySearchBar.Text != "";
             entrySearchBar.Text = "";
             var picker = (string)pickerCategory.SelectedItem;
             if (!String.IsNullOrEmpty(picker))
