@@ -88,7 +88,7 @@ namespace SelteFen.Tests
             Assert.Equal("", backend.Setting("UserInfo"));
             phone.Run("menu");
 
-            var screen = phone.Run("tap 21");
+            var screen = phone.Run("tap 23");
 
             Assert.Contains("== LoginPage ==", screen);
             Assert.Equal("", backend.Setting("Merchants"));

@@ -29,6 +29,8 @@ namespace SelteFen.Pages
         private Label lblSettings;
         private StackLayout stkReports;
         private Label lblReports;
+        private StackLayout stkProducts;
+        private Label lblProducts;
         private StackLayout stkCustomerCare;
         private Label lblCustomerCare;
         private StackLayout stkFeedback;
@@ -92,6 +94,12 @@ namespace SelteFen.Pages
             };
             stkReports.GestureRecognizers.Add(reportsGesture);
 
+            var productsGesture = new TapGestureRecognizer();
+            productsGesture.Tapped += (s, e) => {
+                OnProductsClicked();
+            };
+            stkProducts.GestureRecognizers.Add(productsGesture);
+
             var customerCareGesture = new TapGestureRecognizer();
             customerCareGesture.Tapped += (s, e) => {
                 OnCustomerCareClicked();
@@ -128,6 +136,7 @@ namespace SelteFen.Pages
                 lblReturnConsignOrder.RotateYTo(180);
                 lblSettings.RotateYTo(180);
                 lblReports.RotateYTo(180);
+                lblProducts.RotateYTo(180);
                 lblCustomerCare.RotateYTo(180);
                 lblFeedback.RotateYTo(180);
                 lblSurvey.RotateYTo(180);
@@ -183,19 +192,23 @@ namespace SelteFen.Pages
             AddToLayout(menuLayout, stkReports, 0.07, 0.65);
             AddSeparator(menuLayout);
 
+            stkProducts = CreateMenuItem("lblProducts", out lblProducts);
+            AddToLayout(menuLayout, stkProducts, 0.07, 0.72);
+            AddSeparator(menuLayout);
+
             stkCustomerCare = CreateMenuItem("lblCustomerCare", out lblCustomerCare);
-            AddToLayout(menuLayout, stkCustomerCare, 0.07, 0.72);
+            AddToLayout(menuLayout, stkCustomerCare, 0.07, 0.79);
             AddSeparator(menuLayout);
 
             stkFeedback = CreateMenuItem("lblFeedback", out lblFeedback);
-            AddToLayout(menuLayout, stkFeedback, 0.07, 0.79);
+            AddToLayout(menuLayout, stkFeedback, 0.07, 0.86);
 
             stkSurvey = CreateMenuItem("lblSurvey", out lblSurvey);
-            AddToLayout(menuLayout, stkSurvey, 0.07, 0.86);
+            AddToLayout(menuLayout, stkSurvey, 0.07, 0.93);
             AddSeparator(menuLayout);
 
             stkLogout = CreateMenuItem("lblLogout", out lblLogout);
-            AddToLayout(menuLayout, stkLogout, 0.07, 0.93);
+            AddToLayout(menuLayout, stkLogout, 0.07, 1.0);
 
             Content = new StackLayout
             {
