@@ -43,8 +43,8 @@ namespace SelteFen.Tests
             Assert.Contains("<15: Products>", phone.Run("menu"));
             var products = phone.Run("tap " + Products);
             Assert.Contains("== ProductsPage ==", products);
-            Assert.Contains("1. Product Name | Discount", products);
-            Assert.Contains("2. iPhone 5S | %21", products);
+            Assert.Contains("1. Product Name | Amount", products);
+            Assert.Contains("2. Prepaid Card 5 KWD | 5.000 KWD", products);
         }
 
         [Fact]

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using Newtonsoft.Json;
+using Plugin.Settings;
 using SelteFen.Models;
 using SelteFen.Resources;
 using SelteFen.Utility;
@@ -35,10 +37,12 @@ namespace SelteFen.Pages
             TextAlignment listHorizontalTextAlignment = TextAlignment.Center;
             // The first row is the header, with localized labels. Each column takes half the
             // device width, and each row is a fifteenth of the device height, e.g. 900 / 15 = 60.
-            model.Add(new ProductModel { ListHorizontalTextAlignment = listHorizontalTextAlignment, ItemRight = AppResources.lblDiscountRate, ItemLeft = AppResources.lblProductName, ListItemHeight = Constraints.DeviceHeight / 15, ListItemWidth = Constraints.DeviceWidth / 2 });
-            model.Add(new ProductModel { ListHorizontalTextAlignment = listHorizontalTextAlignment, ItemRight = "%21", ItemLeft = "iPhone 5S", ListItemHeight = Constraints.DeviceHeight / 15, ListItemWidth = Constraints.DeviceWidth / 2 });
-            model.Add(new ProductModel { ListHorizontalTextAlignment = listHorizontalTextAlignment, ItemRight = "%9", ItemLeft = "Seagate HDD 500 GB", ListItemHeight = Constraints.DeviceHeight / 15, ListItemWidth = Constraints.DeviceWidth / 2 });
-            model.Add(new ProductModel { ListHorizontalTextAlignment = listHorizontalTextAlignment, ItemRight = "%13", ItemLeft = "Samsung OLED 40' TV", ListItemHeight = Constraints.DeviceHeight / 15, ListItemWidth = Constraints.DeviceWidth / 2 });
+            model.Add(new ProductModel { ListHorizontalTextAlignment = listHorizontalTextAlignment, ItemRight = AppResources.lblAmount, ItemLeft = AppResources.lblProductName, ListItemHeight = Constraints.DeviceHeight / 15, ListItemWidth = Constraints.DeviceWidth / 2 });
+            // One row per product of the cached catalogue, with its price.
+            var categories = JsonConvert.DeserializeObject<List<ProductCategory>>(CrossSettings.Current.GetValueOrDefault<string>("Products", null));
+            foreach (var category in categories)
+                foreach (var product in category.Products)
+                    model.Add(new ProductModel { ListHorizontalTextAlignment = listHorizontalTextAlignment, ItemRight = Functions.CurrencyFormat((product.Amount / 1000).ToString()), ItemLeft = product.Description, ListItemHeight = Constraints.DeviceHeight / 15, ListItemWidth = Constraints.DeviceWidth / 2 });
         }
         void OnItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
