@@ -68,7 +68,7 @@ namespace SelteFen.CustomControls
 
         public static readonly BindableProperty ItemsSourceProperty =
             BindableProperty.Create(nameof(ItemsSource), typeof(View), typeof(AccordionSectionView), null,
-                propertyChanged: (bindable, oldValue, newValue) => ((AccordionSectionView)bindable).body.Content = (View)newValue);
+                propertyChanged: (bindable, oldValue, newValue) => ((AccordionSectionView)bindable).ShowItems((View)newValue));
 
         private Label titleFirst = new Label { HorizontalOptions = LayoutOptions.FillAndExpand, HorizontalTextAlignment = TextAlignment.Center };
         private Label titleSecond = new Label { HorizontalOptions = LayoutOptions.FillAndExpand, HorizontalTextAlignment = TextAlignment.Center };
@@ -106,6 +106,14 @@ namespace SelteFen.CustomControls
         {
             get { return (View)GetValue(ItemsSourceProperty); }
             set { SetValue(ItemsSourceProperty, value); }
+        }
+
+        /// <summary>
+        /// Puts the view into the body that the header shows and hides.
+        /// </summary>
+        protected virtual void ShowItems(View items)
+        {
+            body.Content = items;
         }
     }
 

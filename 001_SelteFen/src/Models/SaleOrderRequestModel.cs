@@ -25,6 +25,8 @@ namespace SelteFen.Models
 
         public string EndSerialNumber { get; set; }
 
+        public string Quantity { get; set; }
+
         public SerialSequenceType SerialType { get; set; }
     }
 }
