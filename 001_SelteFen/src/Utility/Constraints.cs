@@ -29,7 +29,7 @@ namespace SelteFen.Utility
         public static int SleepSeconds { get; set; }
         public static double LastTime { get; set; }
         public static string LoginBackgroundImage;
-        public static bool PageFlag { get; set; } = true;
+        public static bool PageFlag { get; set; }
         public static bool BackPressFlag { get; set; }
         public static string ApplicationVersion;
 
