@@ -483,10 +483,10 @@ namespace SelteFenService
         {
             var s = Data.Salesmen.FirstOrDefault(x => x.TellerCode == r.DealerCode && string.Equals(x.UserName, r.Username, StringComparison.OrdinalIgnoreCase))
                 ?? throw new Refused("USR0001", "Teller code or user name is wrong.");
-            if (!Otps.TryGetValue(s.UserName, out var otp) || (!otp.Used && otp.Expires < DateTime.Now))
-                throw new Refused("USR0021", "No one-time password was requested, or it has expired. Please request a new one.");
-            if (otp.Used || otp.Code != r.OneTimePassword?.Trim())
-                throw new Refused("USR0022", "The one-time password is wrong or already used.");
+            if (!Otps.TryGetValue(s.UserName, out var otp))
+                throw new Refused("USR0021", "No one-time password was requested. Please request one.");
+            if (otp.Used || otp.Expires < DateTime.Now || otp.Code != r.OneTimePassword?.Trim())
+                throw new Refused("USR0022", "The one-time password is wrong, expired or already used.");
             if (string.IsNullOrEmpty(r.NewPassword))
                 throw new Refused("USR0030", "The new password is empty.");
             otp.Used = true;

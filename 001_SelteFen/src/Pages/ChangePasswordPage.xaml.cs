@@ -30,6 +30,7 @@ namespace SelteFen.Pages
                 imageEnd.RotateYTo(180, 0);
                 entryTop.HorizontalTextAlignment = TextAlignment.End;
             }
+            UIHelper.SetLoading(false);
         }
 
         protected override async void OnAppearing()
@@ -67,12 +68,12 @@ namespace SelteFen.Pages
                     if (result != null && result.Status == 0)
                     {
                         await DisplayAlert(AppResources.warningInfo, result.Message, AppResources.warningOk);
+                        Constraints.Session.Password = entryTop.Text;
                         var valueUserInfo = Plugin.Settings.CrossSettings.Current.GetValueOrDefault<string>("UserInfo");
                         if (!string.IsNullOrEmpty(valueUserInfo))
                         {
                             var userInfo = JsonConvert.DeserializeObject<LoginRequestModel>(valueUserInfo);
                             userInfo.Password = entryTop.Text;
-                            Constraints.Session.Password = entryTop.Text;
                             var userInfoJson = JsonConvert.SerializeObject(userInfo);
 
                             Plugin.Settings.CrossSettings.Current.AddOrUpdateValue<string>("UserInfo", userInfoJson);

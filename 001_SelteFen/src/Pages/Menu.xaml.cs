@@ -37,6 +37,8 @@ namespace SelteFen.Pages
         private Label lblSurvey;
         private StackLayout stkLogout;
         private Label lblLogout;
+        private StackLayout stkChangePassword;
+        private Label lblChangePassword;
 
         protected override async void OnAppearing()
         {
@@ -116,6 +118,12 @@ namespace SelteFen.Pages
             };
             stkLogout.GestureRecognizers.Add(logoutGesture);
 
+            var changePasswordGesture = new TapGestureRecognizer();
+            changePasswordGesture.Tapped += (s, e) => {
+                OnChangePasswordClicked();
+            };
+            stkChangePassword.GestureRecognizers.Add(changePasswordGesture);
+
             if (Constraints.Language == "Arabic")
             {
                 // Each listed view is turned half a turn about its vertical axis. Only the views
@@ -132,6 +140,7 @@ namespace SelteFen.Pages
                 lblFeedback.RotateYTo(180);
                 lblSurvey.RotateYTo(180);
                 lblLogout.RotateYTo(180);
+                lblChangePassword.RotateYTo(180);
 
 
             }
@@ -196,6 +205,10 @@ namespace SelteFen.Pages
 
             stkLogout = CreateMenuItem("lblLogout", out lblLogout);
             AddToLayout(menuLayout, stkLogout, 0.07, 0.93);
+            AddSeparator(menuLayout);
+
+            stkChangePassword = CreateMenuItem("lblChangePassword", out lblChangePassword);
+            AddToLayout(menuLayout, stkChangePassword, 0.07, 1.0);
 
             Content = new StackLayout
             {
@@ -378,6 +391,14 @@ namespace SelteFen.Pages
             await UIHelper.SetLoading(true);
             var rootPage = (MasterPage)Parent;
             rootPage.Detail = new NavigationPage(new MerchantVisitPage());
+            ((MasterPage)Parent).IsPresented = false;
+        }
+
+        async void OnChangePasswordClicked()
+        {
+            await UIHelper.SetLoading(true);
+            var rootPage = (MasterPage)Parent;
+            rootPage.Detail = new NavigationPage(new ChangePasswordPage());
             ((MasterPage)Parent).IsPresented = false;
         }
 

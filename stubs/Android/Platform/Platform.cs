@@ -26,8 +26,12 @@ namespace Xamarin.Forms.Platform.Android
             application.NavigationProxy.Inner = this;
             application.PropertyChanged += (sender, e) =>
             {
+                // As on Android, a new main page replaces the whole page stack, modal pages included.
                 if (e.PropertyName == nameof(Application.MainPage))
+                {
+                    modals.Clear();
                     Refresh();
+                }
             };
             Current = this;
         }
