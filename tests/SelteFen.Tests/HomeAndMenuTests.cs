@@ -8,8 +8,8 @@ namespace SelteFen.Tests
     /// <summary>Home tiles, the side menu and the pages it opens, language, GPS switch, customer care, feedback, the back key.</summary>
     public class HomeAndMenuTests
     {
-        // The menu's code-built rows carry screen numbers: 3 Main Menu … 15 Products … 23 Logout.
-        const string Settings = "11", Products = "15", CustomerCare = "17", Feedback = "19", Logout = "23";
+        // The menu's code-built rows carry screen numbers: 3 Main Menu … 15 Products … 23 Change Password, 25 Logout.
+        const string Settings = "11", Products = "15", CustomerCare = "17", Feedback = "19", Logout = "25";
 
         static string WaitFor(Handset phone, params string[] parts)
         {

@@ -11,7 +11,7 @@ namespace SelteFen.Tests
         {
             var phone = backend.LogIn();
             phone.Run("menu");
-            phone.Run("tap 19");
+            phone.Run("tap 21");
             return phone;
         }
 

@@ -39,6 +39,8 @@ namespace SelteFen.Pages
         private Label lblSurvey;
         private StackLayout stkLogout;
         private Label lblLogout;
+        private StackLayout stkChangePassword;
+        private Label lblChangePassword;
 
         protected override async void OnAppearing()
         {
@@ -124,6 +126,12 @@ namespace SelteFen.Pages
             };
             stkLogout.GestureRecognizers.Add(logoutGesture);
 
+            var changePasswordGesture = new TapGestureRecognizer();
+            changePasswordGesture.Tapped += (s, e) => {
+                OnChangePasswordClicked();
+            };
+            stkChangePassword.GestureRecognizers.Add(changePasswordGesture);
+
             if (Constraints.Language == "Arabic")
             {
                 // Each listed view is turned half a turn about its vertical axis. Only the views
@@ -141,6 +149,7 @@ namespace SelteFen.Pages
                 lblFeedback.RotateYTo(180);
                 lblSurvey.RotateYTo(180);
                 lblLogout.RotateYTo(180);
+                lblChangePassword.RotateYTo(180);
 
 
             }
@@ -169,46 +178,50 @@ namespace SelteFen.Pages
             AddToLayout(menuLayout, lblUserName, 0.1, 0.2);
 
             stkMenu = CreateMenuItem("lblMainMenu", out lblGeneral);
-            AddToLayout(menuLayout, stkMenu, 0.07, 0.3);
+            AddToLayout(menuLayout, stkMenu, 0.058, 0.3);
             AddSeparator(menuLayout);
 
             stkConsignOrder = CreateMenuItem("lblConsignOrder", out lblConsignOrder);
-            AddToLayout(menuLayout, stkConsignOrder, 0.07, 0.37);
+            AddToLayout(menuLayout, stkConsignOrder, 0.058, 0.358);
             AddSeparator(menuLayout);
 
             stkSaleOrder = CreateMenuItem("lblSaleOrder", out lblSaleOrder);
-            AddToLayout(menuLayout, stkSaleOrder, 0.07, 0.44);
+            AddToLayout(menuLayout, stkSaleOrder, 0.058, 0.416);
             AddSeparator(menuLayout);
 
             stkReturnConsignOrder = CreateMenuItem("lblReturnConsignOrder", out lblReturnConsignOrder);
-            AddToLayout(menuLayout, stkReturnConsignOrder, 0.07, 0.51);
+            AddToLayout(menuLayout, stkReturnConsignOrder, 0.058, 0.474);
             AddSeparator(menuLayout);
 
             stkSettings = CreateMenuItem("lblSettings", out lblSettings);
-            AddToLayout(menuLayout, stkSettings, 0.07, 0.58);
+            AddToLayout(menuLayout, stkSettings, 0.058, 0.532);
             AddSeparator(menuLayout);
 
             stkReports = CreateMenuItem("lblReports", out lblReports);
-            AddToLayout(menuLayout, stkReports, 0.07, 0.65);
+            AddToLayout(menuLayout, stkReports, 0.058, 0.59);
             AddSeparator(menuLayout);
 
             stkProducts = CreateMenuItem("lblProducts", out lblProducts);
-            AddToLayout(menuLayout, stkProducts, 0.07, 0.72);
+            AddToLayout(menuLayout, stkProducts, 0.058, 0.648);
             AddSeparator(menuLayout);
 
             stkCustomerCare = CreateMenuItem("lblCustomerCare", out lblCustomerCare);
-            AddToLayout(menuLayout, stkCustomerCare, 0.07, 0.79);
+            AddToLayout(menuLayout, stkCustomerCare, 0.058, 0.706);
             AddSeparator(menuLayout);
 
             stkFeedback = CreateMenuItem("lblFeedback", out lblFeedback);
-            AddToLayout(menuLayout, stkFeedback, 0.07, 0.86);
+            AddToLayout(menuLayout, stkFeedback, 0.058, 0.764);
 
             stkSurvey = CreateMenuItem("lblSurvey", out lblSurvey);
-            AddToLayout(menuLayout, stkSurvey, 0.07, 0.93);
+            AddToLayout(menuLayout, stkSurvey, 0.058, 0.822);
+            AddSeparator(menuLayout);
+
+            stkChangePassword = CreateMenuItem("lblChangePassword", out lblChangePassword);
+            AddToLayout(menuLayout, stkChangePassword, 0.058, 0.88);
             AddSeparator(menuLayout);
 
             stkLogout = CreateMenuItem("lblLogout", out lblLogout);
-            AddToLayout(menuLayout, stkLogout, 0.07, 1.0);
+            AddToLayout(menuLayout, stkLogout, 0.058, 0.938);
 
             Content = new StackLayout
             {
@@ -391,6 +404,14 @@ namespace SelteFen.Pages
             await UIHelper.SetLoading(true);
             var rootPage = (MasterPage)Parent;
             rootPage.Detail = new NavigationPage(new MerchantVisitPage());
+            ((MasterPage)Parent).IsPresented = false;
+        }
+
+        async void OnChangePasswordClicked()
+        {
+            await UIHelper.SetLoading(true);
+            var rootPage = (MasterPage)Parent;
+            rootPage.Detail = new NavigationPage(new ChangePasswordPage());
             ((MasterPage)Parent).IsPresented = false;
         }
 
