@@ -15,6 +15,7 @@ namespace SelteFen.Pages
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ConsignOrderNewPage : ContentPage
     {
+        static ConsignOrderNewPage subscriber;
         List<ConsignOrderDetail> ConsignList = new List<ConsignOrderDetail>();
         List<ProductCategory> ProductCategory = new List<ProductCategory>();
         /// <summary>
@@ -100,6 +101,13 @@ namespace SelteFen.Pages
                     lblQuantity.HorizontalTextAlignment = TextAlignment.End;
                     imgAdd.Source = "addtobasketArabic.png";
                 }
+
+                // Only the newest page answers the basket's messages; the one before it is no
+                // longer shown.
+                if (subscriber != null)
+                    foreach (var message in new[] { "Push Modal", "Product warning" })
+                        MessagingCenter.Unsubscribe<ConsignOrderNewPage>(subscriber, message);
+                subscriber = this;
 
                 //Modal push message from ConsignOrderNewPage to ConsignOrderConfirmation
                 MessagingCenter.Subscribe<ConsignOrderNewPage>(this, "Push Modal", (sender) => {

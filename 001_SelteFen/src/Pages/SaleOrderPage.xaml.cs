@@ -19,6 +19,7 @@ namespace SelteFen.Pages
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SaleOrderPage : ContentPage
     {
+        static SaleOrderPage subscriber;
         GetPhysicalStockResponseModel result = new GetPhysicalStockResponseModel();
         ViewModel viewModel = new ViewModel();
         public class ViewModel
@@ -116,6 +117,12 @@ namespace SelteFen.Pages
                 // Each warning handler shows its alert only while Constraints.PageFlag is false,
                 // then sets it back to true. So a sender must clear the flag before each message,
                 // and at most one alert appears per clear.
+                // Only the newest page answers the sections' messages; the one before it is no
+                // longer shown.
+                if (subscriber != null)
+                    foreach (var message in new[] { "FromTo<", "EmptyField", "SerialAvailable", "OutofStock", "CameraPermission" })
+                        MessagingCenter.Unsubscribe<SaleOrderPage>(subscriber, message);
+                subscriber = this;
                 MessagingCenter.Subscribe<SaleOrderPage>(this, "FromTo<", (sender) =>
                 {
                     if (!Constraints.PageFlag)

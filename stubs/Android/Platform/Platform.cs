@@ -41,6 +41,14 @@ namespace Xamarin.Forms.Platform.Android
         // The page on top: the last modal, else the application's main page.
         internal Page Page => modals.LastOrDefault() ?? application.MainPage;
 
+        // A page of this screen: in the main page's chain or a modal, or in the navigation stack of one.
+        bool OnScreen(Page page)
+        {
+            var pages = new List<Page>(modals);
+            Collect(application.MainPage, pages);
+            return pages.Any(p => p == page || p.Navigation.NavigationStack.Contains(page));
+        }
+
         public static IVisualElementRenderer GetRenderer(VisualElement element) =>
             renderers.TryGetValue(element, out var renderer) ? renderer as IVisualElementRenderer : null;
 
@@ -51,6 +59,9 @@ namespace Xamarin.Forms.Platform.Android
             MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(alerts, Page.ActionSheetSignalName);
             MessagingCenter.Subscribe<Page, AlertArguments>(alerts, Page.AlertSignalName, (page, args) =>
             {
+                // As on Android, only a page of this activity's screen shows its alert.
+                if (Current != null && !Current.OnScreen(page))
+                    return;
                 var builder = new AlertDialog.Builder(Screen.Activity).SetTitle(args.Title).SetMessage(args.Message);
                 if (args.Accept != null)
                     builder.SetPositiveButton(args.Accept, (s, e) => args.SetResult(true));
