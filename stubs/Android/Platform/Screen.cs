@@ -90,11 +90,10 @@ namespace Android.StandIn
         // Presses the named button of the topmost dialog that has it.
         public static bool Answer(string button)
         {
-            var dialog = Dialogs.LastOrDefault(d => d.Buttons.Any(b => string.Equals(b.Key, button, StringComparison.OrdinalIgnoreCase)));
-            if (dialog == null)
-                return false;
-            dialog.Buttons.First(b => string.Equals(b.Key, button, StringComparison.OrdinalIgnoreCase)).Value();
-            return true;
+            var press = Enumerable.Reverse(Dialogs).SelectMany(d => d.Buttons)
+                .FirstOrDefault(b => string.Equals(b.Key, button, StringComparison.OrdinalIgnoreCase)).Value;
+            press?.Invoke();
+            return press != null;
         }
     }
 }
