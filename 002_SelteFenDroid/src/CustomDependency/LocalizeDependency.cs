@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Resources;
 using System.Threading;
 using Android.Locations;
@@ -30,8 +31,9 @@ namespace SelteFen.Droid.CustomDependency
             {
                 netLanguage = "en_US";
             }
-            // .NET culture names use a hyphen, so "en_US" becomes "en-US".
-            var netLocale = netLanguage.Replace("_", "-");
+            // .NET culture names use a hyphen, so "en_US" becomes "en-US". Only language and
+            // country are kept: a script or variant suffix, as in "zh_CN_#Hans", names no culture.
+            var netLocale = string.Join("-", netLanguage.Split('_').Take(2).Where(part => part.Length > 0));
             
             return new System.Globalization.CultureInfo(netLocale);
         }

@@ -27,9 +27,9 @@ namespace SelteFen.Droid.CustomRenderers
                 // Rebuilt on every size change because the radius depends on the laid-out size.
                 button.SizeChanged += (s, args) =>
                 {
-                    // The radius is the shorter side, e.g. 120x40 gives 40, so the short ends come
-                    // out fully round.
-                    var radius = (float)Math.Min(button.Width, button.Height);
+                    // The radius is the shorter side in pixels, e.g. 120x40 gives 40 units, so the
+                    // short ends come out fully round.
+                    var radius = Context.ToPixels(Math.Min(button.Width, button.Height));
 
                     // make a background
                     _normal = new GradientDrawable();
@@ -58,6 +58,7 @@ namespace SelteFen.Droid.CustomRenderers
                     var a = Context.ObtainStyledAttributes(attr);
                     // Falls back to gray when the theme does not define the attribute.
                     var c = a.GetColor(0, Android.Graphics.Color.Gray);
+                    a.Recycle();
                     _pressed.SetColor(c);
                     _pressed.SetCornerRadius(radius);
 

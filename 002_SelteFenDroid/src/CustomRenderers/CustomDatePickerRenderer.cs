@@ -28,9 +28,9 @@ namespace SelteFen.Droid.CustomRenderers
 
                 if (Constraints.Language == "Arabic")
                 {
-                    // Parses the shown text with the current culture and writes it back with the
-                    // DateTime's day, month and year. Text not in dd/MM/yyyy form throws
-                    // FormatException.
+                    // Parses the shown text with the current culture and the picker's Format, as the
+                    // base renderer wrote it, and writes it back as dd/MM/yyyy with the DateTime's
+                    // Gregorian day, month and year.
                     DateTime ConvertedDate = Convert_From_Hijri_To_Gregorian(Control.Text);
 
                     Control.Text = ConvertedDate.Day.ToString().PadLeft(2, '0') + "/" + ConvertedDate.Month.ToString().PadLeft(2, '0') + "/" + ConvertedDate.Year;
@@ -60,11 +60,11 @@ namespace SelteFen.Droid.CustomRenderers
 
 		private DateTime Convert_From_Hijri_To_Gregorian(string hijri)
 		{
-			// Uses the device's current culture, so the calendar used for parsing depends on the
-			// device settings.
+			// Uses the device's current culture and the picker's Format, which the base renderer
+			// used to write the text, so the calendar and date order follow the device settings.
 			CultureInfo ar_SA = CultureInfo.CurrentCulture;
 
-			DateTime Dt_Gregorian = DateTime.ParseExact(hijri, "dd/MM/yyyy", ar_SA.DateTimeFormat, DateTimeStyles.AllowInnerWhite);
+			DateTime Dt_Gregorian = DateTime.ParseExact(hijri, Element.Format, ar_SA.DateTimeFormat, DateTimeStyles.AllowInnerWhite);
 
 			return Dt_Gregorian;
 		}

@@ -1,4 +1,5 @@
 using Android.Graphics;
+using Android.OS;
 using Android.Runtime;
 using Java.Lang;
 using Java.Lang.Reflect;
@@ -18,11 +19,20 @@ namespace SelteFen.Droid.CustomRenderers
 
 			if (Control != null)
 			{
-				// Writes TextView's private mCursorDrawableRes field through JNI so the custom
-				// cursor drawable is used.
-				var nativeClass = JNIEnv.FindClass(typeof(Android.Widget.TextView));
-				var setFieldId = JNIEnv.GetFieldID(nativeClass, "mCursorDrawableRes", "I");
-                JNIEnv.SetField(Control.Handle, setFieldId, Resource.Drawable.customCursor);
+				// Android 10 hides TextView's private mCursorDrawableRes field and takes the
+				// cursor drawable through SetTextCursorDrawable instead.
+				if (Build.VERSION.SdkInt >= BuildVersionCodes.Q)
+				{
+					Control.SetTextCursorDrawable(Resource.Drawable.customCursor);
+				}
+				else
+				{
+					// Writes TextView's private mCursorDrawableRes field through JNI so the custom
+					// cursor drawable is used.
+					var nativeClass = JNIEnv.FindClass(typeof(Android.Widget.TextView));
+					var setFieldId = JNIEnv.GetFieldID(nativeClass, "mCursorDrawableRes", "I");
+					JNIEnv.SetField(Control.Handle, setFieldId, Resource.Drawable.customCursor);
+				}
 
                 // A fully transparent background hides the native background.
                 Control.SetBackgroundColor(Android.Graphics.Color.Argb(0, 0, 0, 0));

@@ -75,19 +75,21 @@ namespace SelteFen.Droid.CustomRenderers
                         });
                         break;
                     case BorderType.BottomLeft:
+                        // Only the fourth pair, bottom-left, is rounded.
                         _normal.SetCornerRadii(new[] {
                                 0, 0,
                                 0, 0,
-                                (float)frame.BorderRadius ,(float) frame.BorderRadius,  //bottom 1
-                                0, 0
+                                0, 0,
+                                (float)frame.BorderRadius ,(float) frame.BorderRadius  //bottom 1
                         });
                         break;
                     case BorderType.BottomRight:
+                        // Only the third pair, bottom-right, is rounded.
                         _normal.SetCornerRadii(new[] {
                                 0, 0,
                                 0, 0,
-                                0, 0,
-                                (float)frame.BorderRadius ,(float) frame.BorderRadius //bottom 2
+                                (float)frame.BorderRadius ,(float) frame.BorderRadius, //bottom 2
+                                0, 0
                         });
                         break;
                     default:

@@ -69,6 +69,7 @@ namespace SelteFen.Droid.CustomRenderers
 
                  };
                 ColorStateList myList = new ColorStateList(states, colors);
+                radioButton.ButtonTintList = myList;
             }
             if (propertyName == null || propertyName == CustomRadioButton.TextProperty.PropertyName)
             {

@@ -3,7 +3,8 @@ namespace Android.OS
 {
     public enum BuildVersionCodes
     {
-        P = 28
+        P = 28,
+        Q = 29
     }
 
     public partial class Build : Java.Lang.Object

@@ -38,6 +38,12 @@ namespace Xamarin.Forms.Platform.Android
         public static AColor ToAndroid(this Color self) => AColor.Argb((int)(255 * self.A), (int)(255 * self.R), (int)(255 * self.G), (int)(255 * self.B));
     }
 
+    public static partial class ContextExtensions
+    {
+        // Device-independent units to the display's pixels.
+        public static float ToPixels(this Context self, double dp) => (float)Math.Round(dp * global::Android.StandIn.Phone.Density);
+    }
+
     public partial class VisualElementRenderer<TElement> : ViewGroup, IVisualElementRenderer where TElement : VisualElement
     {
         protected VisualElementRenderer() : base(Forms.Context)

@@ -61,6 +61,13 @@ namespace Android.Widget
             HintTextColor = color;
         }
 
+        public int TextCursorDrawable { get; private set; }
+
+        public void SetTextCursorDrawable(int drawable)
+        {
+            TextCursorDrawable = drawable;
+        }
+
         // The keyboard's action key was pressed.
         public virtual void OnEditorAction(ImeAction actionCode)
         {

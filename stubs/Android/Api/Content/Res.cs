@@ -32,5 +32,9 @@ namespace Android.Content.Res
     public partial class TypedArray : Java.Lang.Object
     {
         public Color GetColor(int index, int defValue) => new Color(defValue);
+
+        public void Recycle()
+        {
+        }
     }
 }
