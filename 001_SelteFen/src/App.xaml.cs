@@ -92,8 +92,7 @@ namespace SelteFen
         protected override void OnResume()
         {
             TimeSpan timeDifferentInSecond = DateTime.Now.Subtract(Constraints.SleepTime);
-            Constraints.SleepSeconds = timeDifferentInSecond.Minutes;
-            Constraints.SleepSeconds = Constraints.SleepSeconds * 60;
+            Constraints.SleepSeconds = (int)timeDifferentInSecond.TotalSeconds;
         }
 
         private async Task<ResponseType> OnLogin(string UserInfo)
@@ -121,7 +120,7 @@ namespace SelteFen
                 loginModel.ReserveInfo = "";
                 loginModel.TraceNo = 0;
                 loginModel.DevicePrimaryIdentityNumber = Constraints.OneSignalPlayerID;
-                loginModel.TrackId = Guid.Empty;
+                loginModel.TrackId = Guid.NewGuid();
                 DateTime date = DateTime.Now;
                 loginModel.TransactionDateTime = Functions.DateTimeToStringConverter(date, false);
                 loginModel.ApplicationVersion = Constraints.ApplicationVersion;
@@ -156,7 +155,7 @@ namespace SelteFen
                         _getMerchant.Longitude = 0;
                         _getMerchant.ReserveInfo = "";
                         _getMerchant.TraceNo = 0;
-                        _getMerchant.TrackId = Guid.Empty;
+                        _getMerchant.TrackId = Guid.NewGuid();
                         _getMerchant.TransactionDateTime = Functions.DateTimeToStringConverter(date, false);
 
                         var resultMerchant = await merchantServiceManager.Post<GetMerchantRequestModel>("GetMerchants", _getMerchant, Constraints.BaseServiceEndpoint);
@@ -174,13 +173,16 @@ namespace SelteFen
                             _getPhysicalProduct.Longitude = 0;
                             _getPhysicalProduct.ReserveInfo = "";
                             _getPhysicalProduct.TraceNo = 0;
-                            _getPhysicalProduct.TrackId = Guid.Empty;
+                            _getPhysicalProduct.TrackId = Guid.NewGuid();
                             _getPhysicalProduct.TransactionDateTime = Functions.DateTimeToStringConverter(date, false);
                             var resultProduct = await physicalProductServiceManager.Post<GetPhysicalProductRequestModel>("GetPhysicalProducts", _getPhysicalProduct, Constraints.BaseServiceEndpoint);
                             if (resultProduct != null && resultProduct.Status == 0)
                             {
                                 string jsonMerchant = JsonConvert.SerializeObject(resultMerchant.Merchants);
                                 string jsonProduct = JsonConvert.SerializeObject(resultProduct.ProductCategories);
+                                // The stored login keeps no password, as LoginPage stores it; the
+                                // session already holds it.
+                                loginModel.Password = null;
                                 string jsonUserinfo = JsonConvert.SerializeObject(loginModel);
 
                                 CrossSettings.Current.AddOrUpdateValue("Merchants", jsonMerchant);

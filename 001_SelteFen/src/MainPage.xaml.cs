@@ -6,6 +6,7 @@ namespace SelteFen
     {
         public MainPage()
         {
+            InitializeComponent();
         }
 
     }

@@ -41,6 +41,15 @@ namespace SelteFen.Tests
 
         JsonObject Read() => JsonNode.Parse(File.ReadAllText(Path.Combine(DataDir, "settings.json"))).AsObject();
 
+        /// <summary>Removes settings from the app's file, as on a phone that never stored them.</summary>
+        public void Forget(params string[] keys)
+        {
+            var settings = Read();
+            foreach (var key in keys)
+                settings.Remove(key);
+            File.WriteAllText(Path.Combine(DataDir, "settings.json"), settings.ToJsonString());
+        }
+
         /// <summary>Boots the app; the settings file is written first on the first boot only.</summary>
         public Handset Boot()
         {

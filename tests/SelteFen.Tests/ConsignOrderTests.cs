@@ -31,6 +31,8 @@ namespace SelteFen.Tests
             Assert.Contains("12: [x]", phone.Run("tap 12"));
             Assert.DoesNotContain("Internet 10 GB", phone.Run("tap 16"));
             Assert.Contains("== ConsignOrderConfirmationPage ==", phone.Run("tap 13"));
+            Assert.Contains("items: Prepaid Cards | SIM Cards | Internet Vouchers\n", phone.Run("tap imgCancel"));
+            phone.Run("tap 13");
 
             var screen = phone.Run("tap imgOk");
 
@@ -40,6 +42,20 @@ namespace SelteFen.Tests
             Assert.Contains("== MainPage ==", phone.Run("answer Ok"));
             var stock = backend.Store.Data.Salesmen[0].Stock;
             Assert.Equal((16, 8, 3), (stock[101].Count, stock[201].Count, stock[301].Count));
+        }
+
+        [Fact]
+        public async Task AProductAddedAgainAfterItsRowWasClearedKeepsOneRowWithTheNewQuantity()
+        {
+            await using var backend = await Backend.Start();
+            var phone = backend.LogIn();
+            phone.Run("tap lblConsignOrder");
+            Add(phone, "Prepaid Cards", "Prepaid Card 5 KWD", "2");
+            phone.Run("type 7");
+
+            var basket = Add(phone, "Prepaid Cards", "Prepaid Card 5 KWD", "3");
+
+            Assert.Contains("6: Prepaid Card 5 KWD\n[7: 3]\n<8: image trash.png>", basket);
         }
 
         [Fact]

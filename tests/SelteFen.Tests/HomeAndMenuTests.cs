@@ -130,6 +130,21 @@ namespace SelteFen.Tests
         }
 
         [Fact]
+        public async Task WithNoCachedListsTheOrderPageAsksToLogInAndFeedbackOpensWithNoMerchants()
+        {
+            await using var backend = await Backend.Start();
+            var phone = backend.LogIn();
+            backend.Forget("Products", "Merchants");
+
+            Assert.Contains("Log in", phone.Run("tap lblConsignOrder"));
+            Assert.Contains("== MainPage ==", phone.Run("answer Ok"));
+            phone.Run("menu");
+            var screen = phone.Run("tap " + Feedback);
+            Assert.Contains("== FeedbackPage ==", screen);
+            Assert.Contains("[picker: ] suggestions:  selected: ", screen);
+        }
+
+        [Fact]
         public async Task FeedbackAboutAnotherSalesmansMerchantIsRefused()
         {
             await using var backend = await Backend.Start();

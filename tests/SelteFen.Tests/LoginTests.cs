@@ -61,12 +61,14 @@ namespace SelteFen.Tests
         }
 
         [Fact]
-        public async Task StartUpLoginWithAStoredPasswordGoesStraightHome()
+        public async Task StartUpLoginWithAStoredPasswordGoesStraightHomeAndStoresTheLoginWithoutIt()
         {
             await using var backend = await Backend.Start();
             backend.Settings["UserInfo"] = "{\"Username\":\"ahmed\",\"Password\":\"Pass1234\",\"DealerCode\":\"5001\",\"TerminalCode\":\"T1001\",\"TerminalSerialNumber\":\"T1001\"}";
 
             Assert.Contains("== MainPage ==", backend.Boot().Screen);
+            Assert.Contains("\"Username\":\"ahmed\"", backend.Setting("UserInfo"));
+            Assert.Contains("\"Password\":null", backend.Setting("UserInfo"));
         }
 
         [Fact]

@@ -1,5 +1,7 @@
 using System.Text.Json;
 using Android.StandIn;
+using Syncfusion.SfAutoComplete.XForms;
+using Xamarin.Forms;
 using Xunit;
 
 namespace SelteFen.Tests
@@ -45,9 +47,11 @@ namespace SelteFen.Tests
             foreach (var command in new[] { "toggle swOoredoo", "tap imgNext", "type entryQUAVERIA 12.5 KD", "type entryZain 9", "tap imgNext",
                 "toggle swVIVA", "tap imgBack" })
                 phone.Run(command);
-            Assert.Contains("[entryQUAVERIA: 125KD]", phone.Screen);
-            foreach (var command in new[] { "tap imgNext", "tap imgNext", "type entryOoredoo 15", "tap imgNext", "toggle swZain", "tap imgNext",
-                "type entryQUAVERIA 7", "tap imgNext", "toggle swQUAVERIA", "tap imgNext", "type editorCenter Busy shop", "tap imgNext" })
+            Assert.Contains("[entryQUAVERIA: 12.5KD]", phone.Screen);
+            // Back returned to the SurveyPage2 shown before, on top of SurveyPage1.
+            Assert.Equal(2, MainThread.Instance.Invoke(() => Application.Current.MainPage.Navigation.ModalStack.Count));
+            foreach (var command in new[] { "tap imgNext", "tap imgNext", "type entryOoredoo 1.5", "tap imgNext", "toggle swZain", "tap imgNext",
+                "type entryQUAVERIA 7", "tap imgNext", "toggle swQUAVERIA", "tap imgNext", "type editorCenter Busy \"corner\" shop \\ kiosk", "tap imgNext" })
                 phone.Run(command);
             Assert.Contains("Survey request can not be completed.", phone.Screen);
             Assert.Contains("Your survey of Al Noor Mobile is recorded.", phone.Run("answer Ok"));
@@ -56,7 +60,7 @@ namespace SelteFen.Tests
             var survey = Assert.Single(backend.Store.Activities);
             Assert.Equal(("M101", "985"), (survey.Merchant, survey.OperationCode));
             var answers = JsonDocument.Parse(survey.ReserveInfo).RootElement.EnumerateObject().Select(x => x.Value.GetString());
-            Assert.Equal(new[] { "N", "Y", "N", "125KD", "", "9", "Y", "N", "N", "", "15", "", "N", "N", "Y", "7", "", "", "Y", "N", "N", "Busy shop" }, answers);
+            Assert.Equal(new[] { "N", "Y", "N", "12.5KD", "", "9", "Y", "N", "N", "", "1.5", "", "N", "N", "Y", "7", "", "", "Y", "N", "N", "Busy \"corner\" shop \\ kiosk" }, answers);
         }
 
         [Fact]
@@ -85,6 +89,11 @@ namespace SelteFen.Tests
             phone.Run("answer Ok");
             Assert.Contains("You are out of region", Submit(phone, "Harbour Kiosk", "Cancel"));
             phone.Run("answer Ok");
+            // The merchant picker cleared.
+            MainThread.Instance.Invoke(() => phone.Find<SfAutoComplete>("picker").SelectedItem = null);
+            Assert.Contains("Missing field.", phone.Run("tap imageSubmit"));
+            phone.Run("answer Ok");
+            phone.Run("pick picker Harbour Kiosk");
             Plugin.Settings.CrossSettings.Current.AddOrUpdateValue("Merchants", "[]");
             Assert.Contains("Log in", phone.Run("tap imageSubmit"));
             Assert.Empty(backend.Store.Activities);

@@ -1,4 +1,5 @@
 using Android.StandIn;
+using SelteFen.Utility;
 using Xunit;
 
 namespace SelteFen.Tests
@@ -36,6 +37,21 @@ namespace SelteFen.Tests
             Assert.Contains("== LoginPage ==", phone.Run("answer Ok"));
             Assert.Equal("USR0001", (string)(await backend.Post("login", Login("Pass1234")))["ResponseCode"]);
             Assert.Contains("== MainPage ==", backend.LogIn(who: new object[] { "T1001", "5001", "ahmed", "New1234" }).Screen);
+        }
+
+        [Fact]
+        public async Task TheTimeAsleepOnTheCodePageCountsInWholeSeconds()
+        {
+            await using var backend = await Backend.Start();
+            var phone = AskForACode(backend);
+            phone.Run("answer Ok");
+            phone.Run("sleep");
+            // An hour, a minute and a half asleep.
+            Constraints.SleepTime = DateTime.Now.AddSeconds(-3690);
+
+            phone.Run("resume");
+
+            Assert.InRange(Constraints.SleepSeconds, 3690, 3692);
         }
 
         [Fact]

@@ -68,9 +68,24 @@ namespace SelteFen.Tests
             Assert.Contains("1. Select Category | Merchant Name | Product | Quantity | Amount", screen);
             Assert.Contains("2. Prepaid Cards | Al Noor Mobile | Prepaid Card 5 KWD | 3 | 15.000 KWD", screen);
             phone.Run("back");
-            Assert.Contains("calendar " + yesterday, phone.Run("tap 4"));
+            // The end calendar opens on the end date chosen so far.
+            Assert.Contains("calendar " + DateTime.Today.ToString("yyyy-MM-dd"), phone.Run("tap 4"));
+            phone.Run("date 1 " + yesterday);
             phone.Run("tap 3");
             Assert.Contains("Please select a product", phone.Run("tap 5"));
+        }
+
+        [Fact]
+        public async Task SaleReportReadsItsDatesInArabicToo()
+        {
+            await using var backend = await Backend.Start();
+            backend.Settings["Language"] = "Arabic";
+            var phone = backend.LogIn();
+            await Sell(backend, Backend.Ahmed, "M101", "101", "101000000001", "101000000003");
+            phone.Run("tap lblReports");
+            phone.Run("select 1 2");
+
+            Assert.Contains("== SaleReportDetailPage ==", phone.Run("tap 5"));
         }
 
         [Fact]

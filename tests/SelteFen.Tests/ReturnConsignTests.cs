@@ -1,3 +1,4 @@
+using SelteFen.Utility;
 using Xunit;
 
 namespace SelteFen.Tests
@@ -26,6 +27,18 @@ namespace SelteFen.Tests
             Assert.Equal(8, Stock(backend, 101).Count);
             Assert.Equal(4, Stock(backend, 201).Count);
             Assert.Equal(3, Stock(backend, 301).Count);
+        }
+
+        [Fact]
+        public async Task SubmitAfterTheStockFailedToLoadOpensTheConfirmationWithNothingToReturn()
+        {
+            await using var backend = await Backend.Start();
+            var phone = backend.LogIn();
+            Constraints.BaseServiceEndpoint = backend.Url + "nowhere/";
+            Assert.Contains("Service connection is not working.", phone.Run("tap imgOfflineVoucher"));
+            phone.Run("answer Ok");
+
+            Assert.Contains("== ReturnConsignOrderConfirmationPage ==", phone.Run("tap 4"));
         }
 
         [Fact]

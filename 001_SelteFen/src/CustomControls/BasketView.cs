@@ -95,8 +95,8 @@ namespace SelteFen.CustomControls
          bool UpdateBasketIfNecessary(string Category, Product Product, string Quantity)
         {
             bool flag = false;
-            // Any cast or parse failure, such as a non-numeric quantity or a missing detail, is
-            // swallowed and the method returns false, so a new row is appended instead.
+            // Any cast failure or a missing detail is swallowed and the method returns false, so a
+            // new row is appended instead.
             try
             {
                 foreach(View child in ((StackLayout)((ScrollView)Constraints.StkBasket.Children[1]).Content).Children)
@@ -111,9 +111,9 @@ namespace SelteFen.CustomControls
 
                     if (lblCategory.Text == Category && lblProduct.Text == Product.Description)
                     {
-                        long oldQuantity = Convert.ToInt64(entry.Text);
-                        // Convert.ToInt64 throws on text like "abc" or values beyond long range,
-                        // which ends the loop through the catch.
+                        // A cleared or unreadable quantity counts as 0, so the row takes the new
+                        // quantity.
+                        long.TryParse(entry.Text, out long oldQuantity);
                         entry.Text = (oldQuantity + Convert.ToInt64(Quantity)).ToString();
                         Product product = FindProduct(lblProduct.Text);
                         ConsignOrderDetail det = Constraints.ConsignOrderDetail.Find(x => x.ProductId == product.Id.ToString());
@@ -474,9 +474,9 @@ namespace SelteFen.CustomControls
                 ordDet.Quantity = "0";
             }
 
-            // Any zero quantity sends the warning instead of opening the order page; an empty list
-            // also leads to the warning.
-            ConsignOrderDetail flaggedDetail = Constraints.ConsignOrderDetail.Find(x => Convert.ToInt64(x.Quantity) == 0);
+            // Any zero quantity, or one too long to read, sends the warning instead of opening the
+            // order page; an empty list also leads to the warning.
+            ConsignOrderDetail flaggedDetail = Constraints.ConsignOrderDetail.Find(x => !long.TryParse(x.Quantity, out long quantity) || quantity == 0);
 
 
             if (Constraints.ConsignOrderDetail != null && Constraints.ConsignOrderDetail.Count() > 0 && flaggedDetail == null)

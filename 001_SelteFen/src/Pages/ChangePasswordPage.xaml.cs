@@ -58,7 +58,7 @@ namespace SelteFen.Pages
                         TerminalCode = Constraints.Session.TerminalCode,
                         TerminalSerialNumber = Constraints.Session.TerminalSerialNumber,
                         TraceNo = 0,
-                        TrackId = Guid.Empty,
+                        TrackId = Guid.NewGuid(),
                         TransactionDateTime = Functions.DateTimeToStringConverter(DateTime.Now, false),
                         Username = Constraints.Session.Username,
                         NewPassword = entryTop.Text
@@ -102,6 +102,7 @@ namespace SelteFen.Pages
                 catch (Exception)
                 {
                     await UIHelper.SetLoading(false, "");
+                    await DisplayAlert(AppResources.warningInfo, AppResources.warningWrong, AppResources.warningOk);
                 }
             }
             else if (entryTop.Text == Constraints.Session.Password)
@@ -110,7 +111,7 @@ namespace SelteFen.Pages
             }
             else if (string.IsNullOrEmpty(entryTop.Text))
             {
-                await DisplayAlert(AppResources.warningInfo, AppResources.warningServiceConnection, AppResources.warningOk);
+                await DisplayAlert(AppResources.warningInfo, AppResources.warningInvalidPassword, AppResources.warningOk);
             }
             else
             {

@@ -79,9 +79,8 @@ namespace SelteFen.Pages
             getProvisionRequestModel.TerminalCode = Constraints.Session.TerminalCode;
             getProvisionRequestModel.TerminalSerialNumber = Constraints.Session.TerminalSerialNumber;
             getProvisionRequestModel.TraceNo = 0;
-            // new Guid() gives the all-zero Guid, not a fresh one, so every request carries the
-            // same TrackId.
-            getProvisionRequestModel.TrackId = new Guid();
+            // Each request carries a fresh TrackId.
+            getProvisionRequestModel.TrackId = Guid.NewGuid();
             getProvisionRequestModel.TransactionDateTime = Functions.DateTimeToStringConverter(DateTime.Now, false);
             getProvisionRequestModel.Username = Constraints.Session.Username;
 
@@ -107,7 +106,7 @@ namespace SelteFen.Pages
                     consignOrderRequestModel.Longitude = 0;
                     consignOrderRequestModel.ReserveInfo = "";
                     consignOrderRequestModel.TraceNo = 0;
-                    consignOrderRequestModel.TrackId = new Guid();
+                    consignOrderRequestModel.TrackId = Guid.NewGuid();
                     consignOrderRequestModel.TransactionDateTime = Functions.DateTimeToStringConverter(DateTime.Now, false);
                     // The order request needs the provision number from the first response, so the
                     // order is only sent after GetProvision returns Status 0.

@@ -19,14 +19,14 @@ namespace SelteFen.Pages
         List<ConsignOrderDetail> ConsignList = new List<ConsignOrderDetail>();
         List<ProductCategory> ProductCategory = new List<ProductCategory>();
         /// <summary>
-        /// The catalogue is read from settings every time the page appears. A missing key passes
-        /// null to the deserializer, which yields null, so this is handled by the same branch as an
-        /// empty list.
+        /// The catalogue is read from settings every time the page appears. A missing key reads as
+        /// an empty string, which the deserializer turns into null, so this is handled by the same
+        /// branch as an empty list.
         /// </summary>
         protected override async void OnAppearing()
         {
             base.OnAppearing();
-            string data = CrossSettings.Current.GetValueOrDefault("Products", null);
+            string data = CrossSettings.Current.GetValueOrDefault("Products", "");
             ProductCategory = JsonConvert.DeserializeObject<List<ProductCategory>>(data);
             // With no categories there is nothing to order. The alert is awaited before the main
             // page is replaced, so the user sees it before leaving.
@@ -35,8 +35,10 @@ namespace SelteFen.Pages
                 await DisplayAlert(AppResources.warningInfo, AppResources.warningReLogin, AppResources.warningOk);
                 Application.Current.MainPage = new MasterPage(new MainPage());
             }
-            else
+            else if (pickerCategory.Items.Count == 0)
             {
+                // Filled on the first appearance only; a return from the confirmation page keeps
+                // the categories and the one chosen.
                 foreach (var item in ProductCategory)
                 {
                     pickerCategory.Items.Add(item.Description);
@@ -311,9 +313,8 @@ namespace SelteFen.Pages
                     imgAdd.InputTransparent = false;
                     return;
                 }
-                // An empty or non-numeric quantity throws here. The catch then falls through to
-                // re-enabling the tap.
-                if (Convert.ToInt32(entryQuantity.Text) == 0)
+                // An empty or non-numeric quantity counts as zero and gets the same warning.
+                if (!int.TryParse(entryQuantity.Text, out int quantity) || quantity == 0)
                 {
                     await DisplayAlert(AppResources.warningInfo, AppResources.warningNoProduct, AppResources.warningOk);
                     imgAdd.InputTransparent = false;

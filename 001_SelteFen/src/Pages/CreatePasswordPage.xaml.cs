@@ -103,7 +103,7 @@ namespace SelteFen.Pages
 					model.Longitude = 0;
 					model.ReserveInfo = "";
 					model.TraceNo = 0;
-					model.TrackId = new Guid();
+					model.TrackId = Guid.NewGuid();
 					DateTime now = DateTime.Now;
 					model.TransactionDateTime = Functions.DateTimeToStringConverter(now, false);
 					model.Username = _userName;
@@ -131,10 +131,14 @@ namespace SelteFen.Pages
 					}
 					else if (data != null)
 					{
+						await UIHelper.SetLoading(false, "");
 						if (data.ResponseCode == "USR0022")
 						{
-							await UIHelper.SetLoading(false, "");
 							await DisplayAlert(AppResources.warningInfo, AppResources.warningInvalidOTP, AppResources.warningOk);
+						}
+						else
+						{
+							await DisplayAlert(AppResources.warningInfo, data.Message, AppResources.warningOk);
 						}
 
 						if (data.ResponseCode == "USR0001" || data.ResponseCode == "USR0006" || data.ResponseCode == "USR0021" || data.ResponseCode == "USR0008" || data.ResponseCode == "USR0009" || data.ResponseCode == "USR0010")
@@ -170,6 +174,7 @@ namespace SelteFen.Pages
 			catch (Exception e)
 			{
 				await UIHelper.SetLoading(false, "");
+				await DisplayAlert(AppResources.warningInfo, AppResources.warningWrong, AppResources.warningOk);
 			}
 		}
 
@@ -186,7 +191,7 @@ namespace SelteFen.Pages
 				model.Longitude = 0;
 				model.ReserveInfo = "";
 				model.TraceNo = 0;
-				model.TrackId = new Guid();
+				model.TrackId = Guid.NewGuid();
 				DateTime now = DateTime.Now;
 				model.TransactionDateTime = Functions.DateTimeToStringConverter(now, false);
 				model.Username = _userName;
@@ -232,6 +237,7 @@ namespace SelteFen.Pages
 			catch (Exception e)
 			{
 				await UIHelper.SetLoading(false, "");
+				await DisplayAlert(AppResources.warningInfo, AppResources.warningWrong, AppResources.warningOk);
 			}
 		}
 

@@ -35,9 +35,10 @@ namespace SelteFen.Pages
             frameEditor.HeightRequest = Constraints.DeviceHeight * 8.0 / 14;
             imageEnd.HeightRequest = Constraints.DeviceHeight / 15.5;
             imageEnd.WidthRequest = Constraints.DeviceWidth / 3;
-            // The merchant list comes from the JSON cached in settings under "Merchants". Only
-            // DealerName is offered for search, and the code is looked up again on selection.
-            var _merchantlist = JsonConvert.DeserializeObject<System.Collections.Generic.List<Merchant>>(Plugin.Settings.CrossSettings.Current.GetValueOrDefault("Merchants", null));
+            // The merchant list comes from the JSON cached in settings under "Merchants"; with none
+            // cached it is empty. Only DealerName is offered for search, and the code is looked up
+            // again on selection.
+            var _merchantlist = JsonConvert.DeserializeObject<System.Collections.Generic.List<Merchant>>(Plugin.Settings.CrossSettings.Current.GetValueOrDefault("Merchants", "")) ?? new System.Collections.Generic.List<Merchant>();
             foreach (var _merchant in _merchantlist)
             {
                 _merchantNamesList.Add(_merchant.DealerName);
@@ -66,7 +67,7 @@ namespace SelteFen.Pages
 
         void OnPickerSelectedValue(object sender, Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs args)
         {
-            var MerchantDealerName = picker.SelectedValue.ToString();
+            var MerchantDealerName = picker.SelectedValue?.ToString();
             var MerchantDealerCode = FindMerchantId(MerchantDealerName);
             // A name with no matching dealer code leaves the previously selected merchant in
             // place.
@@ -101,7 +102,7 @@ namespace SelteFen.Pages
                     request.TerminalCode = Constraints.Session.TerminalCode;
                     request.TerminalSerialNumber = Constraints.Session.TerminalSerialNumber;
                     request.TraceNo = 0;
-                    request.TrackId = new Guid();
+                    request.TrackId = Guid.NewGuid();
                     var rightNow = DateTime.Now;
                     request.TransactionDateTime = Functions.DateTimeToStringConverter(rightNow);
                     request.Username = Constraints.Session.Username;
@@ -150,6 +151,7 @@ namespace SelteFen.Pages
             {
                 _ = e;
                 await UIHelper.SetLoading(false,"");
+                await DisplayAlert(AppResources.warningInfo, AppResources.warningWrong, AppResources.warningOk);
             }
             imageEnd.InputTransparent = false;
         }

@@ -47,7 +47,7 @@ namespace SelteFen.Pages
                 createOTPModel.Longitude = 0;
                 createOTPModel.ReserveInfo = "";
                 createOTPModel.TraceNo = 0;
-                createOTPModel.TrackId = Guid.Empty;
+                createOTPModel.TrackId = Guid.NewGuid();
                 DateTime date = DateTime.Now;
                 // The timestamp is taken from the device's local clock.
                 createOTPModel.TransactionDateTime = Functions.DateTimeToStringConverter(date, false);
@@ -86,6 +86,7 @@ namespace SelteFen.Pages
             catch (Exception e)
             {
                 await UIHelper.SetLoading(false, "");
+                await DisplayAlert(AppResources.warningInfo, AppResources.warningWrong, AppResources.warningOk);
             }
         }
         private void OnUsernameChanged(object sender, TextChangedEventArgs e)

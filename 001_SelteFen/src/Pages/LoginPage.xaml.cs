@@ -195,8 +195,8 @@ namespace SelteFen.Pages
                     loginModel.ReserveInfo = "";
                     loginModel.TraceNo = 0;
                     loginModel.DevicePrimaryIdentityNumber = Constraints.OneSignalPlayerID;
-                    // new Guid() is the all-zero Guid, the same on every request.
-                    loginModel.TrackId = new Guid();
+                    // Each request carries a fresh TrackId.
+                    loginModel.TrackId = Guid.NewGuid();
                     // One timestamp is taken here and reused for the merchant and product
                     // requests, so all three calls carry the same TransactionDateTime.
                     var date = DateTime.Now;
@@ -257,7 +257,7 @@ namespace SelteFen.Pages
                                 request.Longitude = 0;
                                 request.ReserveInfo = "";
                                 request.TraceNo = 0;
-                                request.TrackId = new Guid();
+                                request.TrackId = Guid.NewGuid();
                                 request.TransactionDateTime = Functions.DateTimeToStringConverter(date, false);
 
                                 var resultMerchant = await manager2.Post<GetMerchantRequestModel>("GetMerchants", request, Constraints.BaseServiceEndpoint);
@@ -278,7 +278,7 @@ namespace SelteFen.Pages
                                         request2.Longitude = 0;
                                         request2.ReserveInfo = "";
                                         request2.TraceNo = 0;
-                                        request2.TrackId = new Guid();
+                                        request2.TrackId = Guid.NewGuid();
                                         request2.TransactionDateTime = Functions.DateTimeToStringConverter(date, false);
 
                                         var resultProduct = await manager3.Post<GetPhysicalProductRequestModel>("GetPhysicalProducts", request2, Constraints.BaseServiceEndpoint);
@@ -431,8 +431,9 @@ namespace SelteFen.Pages
             }
             catch (Exception)
             {
-                // Any exception only hides the loading indicator; no alert is shown.
+                // Any exception hides the loading indicator and tells the user.
                 await UIHelper.SetLoading(false);
+                await DisplayAlert(AppResources.warningInfo, AppResources.warningWrong, AppResources.warningOk);
             }
             imgLogin.InputTransparent = false;
         }

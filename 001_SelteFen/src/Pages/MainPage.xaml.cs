@@ -108,18 +108,20 @@ namespace SelteFen.Pages
                 o.TerminalCode = Constraints.Session.TerminalCode;
                 o.TerminalSerialNumber = Constraints.Session.TerminalSerialNumber;
                 o.TraceNo = 0;
-                o.TrackId = new Guid();
+                o.TrackId = Guid.NewGuid();
                 var date2 = DateTime.Now;
                 o.TransactionDateTime = Functions.DateTimeToStringConverter(date2, false);
 
                 // The sale order page is pushed only after the stock request completes. If the
-                // request throws, the exception is caught and no page is pushed.
+                // request throws, the exception is caught, no page is pushed and the user is told.
                 var result = await manager.Post<GetPhysicalStockRequestModel>("GetPhysicalStock", o, Constraints.BaseServiceEndpoint);
 
                 await Navigation.PushAsync(new SaleOrderPage(result));
             }
             catch (Exception ex)
             {
+                await UIHelper.SetLoading(false);
+                await DisplayAlert(AppResources.warningInfo, AppResources.warningWrong, AppResources.warningOk);
             }
         }
 

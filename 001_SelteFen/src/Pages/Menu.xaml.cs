@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using SelteFen.Models;
 using SelteFen.Provider;
+using SelteFen.Resources;
 using SelteFen.Utility;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -325,13 +326,13 @@ namespace SelteFen.Pages
                 request.TerminalCode = Constraints.Session.TerminalCode;
                 request.TerminalSerialNumber = Constraints.Session.TerminalSerialNumber;
                 request.TraceNo = 0;
-                request.TrackId = new Guid();
+                request.TrackId = Guid.NewGuid();
                 // Local device time, turned into text by Functions.DateTimeToStringConverter.
                 var dateNow = DateTime.Now;
                 request.TransactionDateTime = Functions.DateTimeToStringConverter(dateNow);
                 // Stock is fetched before SaleOrderPage is built, and the page receives the
-                // response through its constructor. If Post throws, the page is not opened and the
-                // menu stays as it is.
+                // response through its constructor. If Post throws, the page is not opened, the
+                // menu stays as it is and the user is told.
                 var result = await manager.Post("GetPhysicalStock", request, Constraints.BaseServiceEndpoint);
                 var rootPage = (MasterPage)Parent;
                 rootPage.Detail = new NavigationPage(new SaleOrderPage(result));
@@ -339,6 +340,8 @@ namespace SelteFen.Pages
             }
             catch
             {
+                await UIHelper.SetLoading(false);
+                await DisplayAlert(AppResources.warningInfo, AppResources.warningWrong, AppResources.warningOk);
             }
 
         }

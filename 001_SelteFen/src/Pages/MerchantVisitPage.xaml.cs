@@ -44,9 +44,9 @@ namespace SelteFen.Pages
             imageSubmit.WidthRequest = Constraints.DeviceWidth / 3;
 
 
-            // The constructor expects "Merchants" to hold a JSON array of merchants.
-            var RStr = CrossSettings.Current.GetValueOrDefault<String>("Merchants");
-            List<Merchant> MList = JsonConvert.DeserializeObject<List<Merchant>>(RStr);
+            // "Merchants" holds a JSON array of merchants; with none cached the list is empty.
+            var RStr = CrossSettings.Current.GetValueOrDefault<String>("Merchants", "");
+            List<Merchant> MList = JsonConvert.DeserializeObject<List<Merchant>>(RStr) ?? new List<Merchant>();
             foreach (Merchant m in MList)
             {
                 PickerFormat.Add(m.DealerName);
@@ -168,7 +168,7 @@ namespace SelteFen.Pages
                             TerminalCode = Constraints.Session.TerminalCode,
                             TerminalSerialNumber = Constraints.Session.TerminalSerialNumber,
                             TraceNo = 0,
-                            TrackId = new Guid(),
+                            TrackId = Guid.NewGuid(),
                             TransactionDateTime = Functions.DateTimeToStringConverter(DateTime.Now),
                             Username = Constraints.Session.Username,
                             OperationCode = "985",
@@ -218,7 +218,9 @@ namespace SelteFen.Pages
                         }
                     }
                     catch (Exception ex)
-                    { }
+                    {
+                        await DisplayAlert(AppResources.warningInfo, AppResources.warningWrong, AppResources.warningOk);
+                    }
 
                     // This runs after success, failure and swallowed exceptions alike, so the
                     // loading indicator is always cleared.
@@ -234,7 +236,7 @@ namespace SelteFen.Pages
         void OnPickerSelectedValue(object sender, Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs e)
         {
 
-            String _InGivenString= picker.SelectedValue.ToString();
+            String _InGivenString= picker.SelectedValue?.ToString();
             var n = FindMerchantId(_InGivenString);
             if (!string.IsNullOrEmpty(n))
             {

@@ -146,7 +146,7 @@ namespace SelteFen.Pages
                                 {
                                     list.Add(new Section
                                     {
-                                        TitleFirst = Category,
+                                        TitleFirst = "",
                                         TitleSecond = "",
                                         TitleThird = dealerProductStock.Quantity.ToString(),
                                         Id = dealerProductStock.Id.ToString(),

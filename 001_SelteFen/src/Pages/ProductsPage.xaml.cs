@@ -38,8 +38,8 @@ namespace SelteFen.Pages
             // The first row is the header, with localized labels. Each column takes half the
             // device width, and each row is a fifteenth of the device height, e.g. 900 / 15 = 60.
             model.Add(new ProductModel { ListHorizontalTextAlignment = listHorizontalTextAlignment, ItemRight = AppResources.lblAmount, ItemLeft = AppResources.lblProductName, ListItemHeight = Constraints.DeviceHeight / 15, ListItemWidth = Constraints.DeviceWidth / 2 });
-            // One row per product of the cached catalogue, with its price.
-            var categories = JsonConvert.DeserializeObject<List<ProductCategory>>(CrossSettings.Current.GetValueOrDefault<string>("Products", null));
+            // One row per product of the cached catalogue, with its price; none when nothing is cached.
+            var categories = JsonConvert.DeserializeObject<List<ProductCategory>>(CrossSettings.Current.GetValueOrDefault<string>("Products", "")) ?? new List<ProductCategory>();
             foreach (var category in categories)
                 foreach (var product in category.Products)
                     model.Add(new ProductModel { ListHorizontalTextAlignment = listHorizontalTextAlignment, ItemRight = Functions.CurrencyFormat((product.Amount / 1000).ToString()), ItemLeft = product.Description, ListItemHeight = Constraints.DeviceHeight / 15, ListItemWidth = Constraints.DeviceWidth / 2 });

@@ -75,7 +75,7 @@ namespace SelteFen.Pages
                 objProvision.TerminalCode = Constraints.Session.TerminalCode;
                 objProvision.TerminalSerialNumber = Constraints.Session.TerminalSerialNumber;
                 objProvision.TraceNo = 0;
-                objProvision.TrackId = new Guid();
+                objProvision.TrackId = Guid.NewGuid();
                 var date = DateTime.Now;
                 objProvision.TransactionDateTime = Functions.DateTimeToStringConverter(date);
                 objProvision.Username = Constraints.Session.Username;
@@ -100,9 +100,9 @@ namespace SelteFen.Pages
                         objOrder.Longitude = 0;
                         objOrder.ReserveInfo = "";
                         objOrder.TraceNo = 0;
-                        objOrder.TrackId = new Guid();
+                        objOrder.TrackId = Guid.NewGuid();
                         var date2 = DateTime.Now;
-                        objOrder.TransactionDateTime = Functions.DateTimeToStringConverter(date);
+                        objOrder.TransactionDateTime = Functions.DateTimeToStringConverter(date2);
                         // The order is sent only after GetProvision returns Status 0, and it
                         // carries that call's ProvisionId as a string.
                         objOrder.ProvisionId = result.ProvisionId.ToString();
@@ -179,9 +179,10 @@ namespace SelteFen.Pages
             }
             catch (Exception e)
             {
-                // Any exception only hides the loading overlay. No message is shown and the user
-                // stays on this page.
+                // Any exception hides the loading overlay and tells the user, who stays on this
+                // page.
                 await UIHelper.SetLoading(false);
+                await DisplayAlert(AppResources.warningInfo, AppResources.warningWrong, AppResources.warningOk);
             }
         }
 

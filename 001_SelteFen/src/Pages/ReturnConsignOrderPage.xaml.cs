@@ -52,7 +52,7 @@ namespace SelteFen.Pages
                 request.TerminalCode = Session.TerminalCode;
                 request.TerminalSerialNumber = Session.TerminalSerialNumber;
                 request.TraceNo = 0;
-                request.TrackId = new Guid();
+                request.TrackId = Guid.NewGuid();
                 DateTime dateNow = DateTime.Now;
                 request.TransactionDateTime = Functions.DateTimeToStringConverter(dateNow, false);
 
@@ -123,8 +123,9 @@ namespace SelteFen.Pages
             }
             catch (Exception ex)
             {
-                // A failure only clears the loading indicator, and no message is shown.
+                // A failure clears the loading indicator and tells the user.
                 await UIHelper.SetLoading(false, "");
+                await DisplayAlert(AppResources.warningInfo, AppResources.warningWrong, AppResources.warningOk);
             }
         }
 
@@ -231,7 +232,7 @@ namespace SelteFen.Pages
         [AddINotifyPropertyChangedInterface]
         public class ViewModel
         {
-            public List<Section> List { get; set; }
+            public List<Section> List { get; set; } = new List<Section>();
 
         }
 

@@ -79,7 +79,7 @@ namespace SelteFen.Pages
                 req.TerminalCode = Constraints.Session.TerminalCode;
                 req.TerminalSerialNumber = Constraints.Session.TerminalSerialNumber;
                 req.TraceNo = 0;
-                req.TrackId = new Guid();
+                req.TrackId = Guid.NewGuid();
                 DateTime now = DateTime.Now;
                 req.TransactionDateTime = Functions.DateTimeToStringConverter(now, false);
                 req.Username = Constraints.Session.Username;
@@ -105,9 +105,9 @@ namespace SelteFen.Pages
                         req1.Longitude = 0;
                         req1.ReserveInfo = "";
                         req1.TraceNo = 0;
-                        req1.TrackId = new Guid();
+                        req1.TrackId = Guid.NewGuid();
                         DateTime now1 = DateTime.Now;
-                        req1.TransactionDateTime = Functions.DateTimeToStringConverter(now, false);
+                        req1.TransactionDateTime = Functions.DateTimeToStringConverter(now1, false);
                         // The sale order is tied to the provision id returned by the first call,
                         // sent as a string.
                         req1.ProvisionId = result.ProvisionId.ToString();
@@ -202,6 +202,7 @@ namespace SelteFen.Pages
             catch (Exception ex)
             {
                 await UIHelper.SetLoading(false, "");
+                await DisplayAlert(SelteFen.Resources.AppResources.warningInfo, SelteFen.Resources.AppResources.warningWrong, SelteFen.Resources.AppResources.warningOk);
             }
         }
         async void OnCancelTapped(object sender, EventArgs args)

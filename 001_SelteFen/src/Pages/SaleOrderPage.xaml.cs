@@ -51,10 +51,9 @@ namespace SelteFen.Pages
                 InitializeComponent();
                 Constraints.SaleOrderModel = new List<SaleOrderDetails>();
                 result = Result;
-                // The stored "Merchants" setting must hold a JSON array of dealers. When it is
-                // absent, JsonConvert is given a null string and throws, which aborts
-                // construction.
-                List<Merchant> DealerMerchant = JsonConvert.DeserializeObject<List<Merchant>>(CrossSettings.Current.GetValueOrDefault("Merchants", (string)null));
+                // The stored "Merchants" setting holds a JSON array of dealers; when it is absent
+                // the list is empty.
+                List<Merchant> DealerMerchant = JsonConvert.DeserializeObject<List<Merchant>>(CrossSettings.Current.GetValueOrDefault("Merchants", "")) ?? new List<Merchant>();
                 foreach (Merchant m in DealerMerchant)
                 {
                     merchants.Add(m.DealerName);
@@ -270,7 +269,7 @@ namespace SelteFen.Pages
             {
                 await UIHelper.SetLoading(true, "");
                 // If nothing is selected, SelectedValue is null and ToString throws. The catch
-                // below only clears the loading indicator and shows no message.
+                // below clears the loading indicator and tells the user.
                 string merchant = picker.SelectedValue.ToString();
                 string merchantId = FindMerchantId(merchant);
 
@@ -297,6 +296,7 @@ namespace SelteFen.Pages
             catch (System.Exception e)
             {
                 await UIHelper.SetLoading(false, "");
+                await DisplayAlert(AppResources.warningInfo, AppResources.warningWrong, AppResources.warningOk);
             }
         }
         bool visibleFlag = false;
@@ -362,12 +362,11 @@ namespace SelteFen.Pages
                                 }
                                 else
                                 {
-                                    // When no product matches, Category still holds whatever an
-                                    // earlier lookup left there. The product title is left blank
-                                    // and only the quantity and id are shown.
+                                    // When no product matches, the category and product titles are
+                                    // left blank and only the quantity and id are shown.
                                     Sections.Add(new Section
                                     {
-                                        TitleFirst = Category,
+                                        TitleFirst = "",
                                         TitleSecond = "",
                                         TitleThird = (item.Quantity).ToString(),
                                         Id = item.Id.ToString(),

@@ -58,7 +58,7 @@ namespace SelteFen.Pages
 			startLabel.FontSize = Device.GetNamedSize(NamedSize.Small, startLabel);
 			// Both buttons start at today's date, written as MM/dd/yyyy with zero padding (month
 			// 3, day 7 gives "03/07/" plus the year). The button text is the only place the chosen
-			// dates are kept; Convert.ToDateTime reads it back later.
+			// dates are kept; ButtonDate reads it back later.
 			StartDateButton.Text = DateTime.Now.Month.ToString().PadLeft(2, '0') + "/" + DateTime.Now.Day.ToString().PadLeft(2, '0') + "/" + DateTime.Now.Year.ToString();
 			StartDateButton.Clicked += StartDateButton_Clicked;
 
@@ -104,13 +104,13 @@ namespace SelteFen.Pages
 			// This shows the loading indicator before pushing the modal, and this handler does not
 			// clear it.
 			await UIHelper.SetLoading(true);
-			await Navigation.PushModalAsync(new StartDateView(StartDateButton, Convert.ToDateTime(StartDateButton.Text), Convert.ToDateTime(EndDateButton.Text)));
+			await Navigation.PushModalAsync(new StartDateView(StartDateButton, ButtonDate(StartDateButton), ButtonDate(EndDateButton)));
 		}
 
 		async void EndDateButton_Clicked(object sender, EventArgs e)
 		{
 			await UIHelper.SetLoading(true);
-			await Navigation.PushModalAsync(new EndDateView(EndDateButton, Convert.ToDateTime(StartDateButton.Text), Convert.ToDateTime(EndDateButton.Text)));
+			await Navigation.PushModalAsync(new EndDateView(EndDateButton, ButtonDate(StartDateButton), ButtonDate(EndDateButton)));
 		}
 
 		private async void OnSearchTapped()
@@ -123,17 +123,17 @@ namespace SelteFen.Pages
 
 				requestModel.DealerCode = Constraints.Session.DealerCode;
 				requestModel.DistributorCode = Constraints.Session.DistributorCode;
-				requestModel.EndDate = Functions.DateTimeToStringConverter(Convert.ToDateTime(EndDateButton.Text), true);
+				requestModel.EndDate = Functions.DateTimeToStringConverter(ButtonDate(EndDateButton), true);
 				requestModel.LanguageCode = Functions.LanguageCode();
 				requestModel.Latitude = 0;
 				requestModel.Longitude = 0;
 				requestModel.Password = Constraints.Session.Password;
 				requestModel.ReserveInfo = "";
-				requestModel.StartDate = Functions.DateTimeToStringConverter(Convert.ToDateTime(StartDateButton.Text), true);
+				requestModel.StartDate = Functions.DateTimeToStringConverter(ButtonDate(StartDateButton), true);
 				requestModel.TerminalCode = Constraints.Session.TerminalCode;
 				requestModel.TerminalSerialNumber = Constraints.Session.TerminalSerialNumber;
 				requestModel.TraceNo = 0;
-				requestModel.TrackId = new Guid();
+				requestModel.TrackId = Guid.NewGuid();
 				DateTime now = DateTime.Now;
 				requestModel.TransactionDateTime = Functions.DateTimeToStringConverter(now, false);
 				requestModel.Username = Constraints.Session.Username;
@@ -144,7 +144,7 @@ namespace SelteFen.Pages
 				// row. An empty list shows the no-product alert whatever the status. Any other
 				// non-null result shows the server's message. A null result is reported as a
 				// connection failure.
-				if (result != null && result.Status == 0 && result.SalesReport.Count > 0)
+				if (result != null && result.Status == 0 && result.SalesReport?.Count > 0)
 				{
 					// The success path leaves loading on here.
 					await Navigation.PushAsync(new SaleReportDetailPage(result.SalesReport));
@@ -177,9 +177,19 @@ namespace SelteFen.Pages
 			}
 			catch (Exception)
 			{
-				// Any exception only hides the loading indicator and shows no alert.
+				// Any exception hides the loading indicator and tells the user.
 				await UIHelper.SetLoading(false);
+				await DisplayAlert(AppResources.warningInfo, AppResources.warningWrong, AppResources.warningOk);
 			}
+		}
+
+		/// <summary>
+		/// Reads a date button's MM/dd/yyyy text back, whatever the current culture's date order
+		/// and calendar.
+		/// </summary>
+		static DateTime ButtonDate(Button button)
+		{
+			return DateTime.ParseExact(button.Text, "MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		/// <summary>

@@ -62,7 +62,7 @@ namespace SelteFen.Pages {
 					Login.Longitude = (0);
 					Login.ReserveInfo = "";
 					Login.TraceNo = (0);
-					Login.TrackId = (new Guid());
+					Login.TrackId = (Guid.NewGuid());
 					DateTime now = DateTime.Now;
 					// The transaction time is the device's local time.
 					Login.TransactionDateTime = Functions.DateTimeToStringConverter(now, false);
@@ -100,6 +100,7 @@ namespace SelteFen.Pages {
 				}
 				catch (Exception e) {
 					await UIHelper.SetLoading(false, "");
+					await this.DisplayAlert(AppResources.warningInfo, AppResources.warningWrong, AppResources.warningOk);
 				}
 			}
 			else {
@@ -142,7 +143,7 @@ namespace SelteFen.Pages {
 					// The handler is attached after the scanner is pushed. It runs off the UI
 					// thread, so the pop and the entry update go through the main thread.
 					scanPage.OnScanResult += ((result) => {
-						scanPage.IsScanning = true;
+						scanPage.IsScanning = false;
 						Device.BeginInvokeOnMainThread(async () => {
 							scanPage.IsScanning = false;
 							await Navigation.PopAsync();

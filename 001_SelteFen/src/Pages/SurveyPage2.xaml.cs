@@ -82,7 +82,7 @@ namespace SelteFen.Pages
 
 
         /// <summary>
-        /// Copies the entries into the survey before leaving so that the page pushed next sees the
+        /// Copies the entries into the survey before leaving so that the page shown next sees the
         /// current prices; Items 0–2 must be non-null here.
         /// </summary>
         private async void OnBackTapped(object sender, EventArgs args)
@@ -90,7 +90,7 @@ namespace SelteFen.Pages
             _surveyModel.Pages[1].Items[0].Price = entryQUAVERIA.Text;
             _surveyModel.Pages[1].Items[1].Price = entryOoredoo.Text;
             _surveyModel.Pages[1].Items[2].Price = entryZain.Text;
-            await Navigation.PushModalAsync(new SurveyPage1(_surveyModel));
+            await Navigation.PopModalAsync();
         }
 
         private async void OnNextTapped(object sender, EventArgs args)
@@ -115,13 +115,13 @@ namespace SelteFen.Pages
             {
                 if (Constraints.Language == "English")
                 {
-                    // English mode first strips every non-ASCII run, then keeps only ASCII letters
-                    // and digits, so "12.5" becomes "125" and a decimal point or space cannot be
-                    // typed. Setting txt.Text raises TextChanged again; the second pass finds
+                    // English mode first strips every non-ASCII run, then keeps only ASCII letters,
+                    // digits and the decimal point, so "12.5" stays and a space cannot be typed.
+                    // Setting txt.Text raises TextChanged again; the second pass finds
                     // nothing to remove, so the recursion stops after one more call.
                     string oldtext = Regex.Replace(txt.Text, @"[^\u0000-\u007F]+", "");
                     if (!string.IsNullOrEmpty(oldtext))
-                    { oldtext = Regex.Replace(oldtext, @"[^a-zA-Z0-9]", ""); }
+                    { oldtext = Regex.Replace(oldtext, @"[^a-zA-Z0-9.]", ""); }
                     txt.Text = oldtext;
 
                 }
@@ -148,7 +148,7 @@ namespace SelteFen.Pages
                 {
                     string oldtext = Regex.Replace(txt.Text, @"[^\u0000-\u007F]+", "");
                     if (!string.IsNullOrEmpty(oldtext))
-                    { oldtext = Regex.Replace(oldtext, @"[^a-zA-Z0-9]", ""); }
+                    { oldtext = Regex.Replace(oldtext, @"[^a-zA-Z0-9.]", ""); }
                     txt.Text = oldtext;
 
                 }
@@ -172,7 +172,7 @@ namespace SelteFen.Pages
                 {
                     string oldtext = Regex.Replace(txt.Text, @"[^\u0000-\u007F]+", "");
                     if (!string.IsNullOrEmpty(oldtext))
-                    { oldtext = Regex.Replace(oldtext, @"[^a-zA-Z0-9]", ""); }
+                    { oldtext = Regex.Replace(oldtext, @"[^a-zA-Z0-9.]", ""); }
                     txt.Text = oldtext;
 
                 }

@@ -89,7 +89,7 @@ namespace SelteFen.Pages
             _surveyModel.Pages[2].Items[0].Availability = swVIVA.IsToggled;
             _surveyModel.Pages[2].Items[1].Availability = swOoredoo.IsToggled;
             _surveyModel.Pages[2].Items[2].Availability = swZain.IsToggled;
-            await Navigation.PushModalAsync(new SurveyPage2(_surveyModel));
+            await Navigation.PopModalAsync();
         }
         async void OnNextTapped(object sender, EventArgs args)
         {

@@ -86,7 +86,7 @@ namespace SelteFen.Pages
             }
         }
         /// <summary>
-        /// The prices are saved into the shared model before pushing, so the previous page receives
+        /// The prices are saved into the shared model before popping, so the previous page receives
         /// the current values.
         /// </summary>
         async void OnBackTapped(object sender, EventArgs args)
@@ -94,7 +94,7 @@ namespace SelteFen.Pages
             _surveyModel.Pages[3].Items[0].Price = entryVIVA.Text;
             _surveyModel.Pages[3].Items[1].Price = entryOoredoo.Text;
             _surveyModel.Pages[3].Items[2].Price = entryZain.Text;
-            await Navigation.PushModalAsync(new SurveyPage3(_surveyModel));
+            await Navigation.PopModalAsync();
         }
         /// <summary>
         /// The model is passed by reference, so every survey page edits the same Survey instance.
@@ -124,12 +124,12 @@ namespace SelteFen.Pages
                 {
                     String str, regString;
                     str = oEntry.Text;
-                    // Strips non-ASCII first, then anything that is not a letter or digit. So
-                    // "12.5 KD" becomes "125KD": the decimal point and the space are lost as well.
+                    // Strips non-ASCII first, then anything that is not a letter, digit or decimal
+                    // point. So "12.5 KD" becomes "12.5KD": only the space is lost.
                     regString = Regex.Replace(str, @"[^\u0000-\u007F]+", string.Empty);
                     if (!string.IsNullOrEmpty(regString))
                     {
-                        regString = Regex.Replace(regString, @"[^a-zA-Z0-9]", string.Empty);
+                        regString = Regex.Replace(regString, @"[^a-zA-Z0-9.]", string.Empty);
                     }
                 	oEntry.Text = regString;
                 }
@@ -161,7 +161,7 @@ namespace SelteFen.Pages
                     regString = Regex.Replace(str, @"[^\u0000-\u007F]+", string.Empty);
                     if (!string.IsNullOrEmpty(regString))
                     {
-                        regString = Regex.Replace(regString, @"[^a-zA-Z0-9]", string.Empty);
+                        regString = Regex.Replace(regString, @"[^a-zA-Z0-9.]", string.Empty);
                     }
                     oEntry.Text = regString;
                 }
@@ -191,7 +191,7 @@ namespace SelteFen.Pages
                     regString = Regex.Replace(str, @"[^\u0000-\u007F]+", string.Empty);
                     if (!string.IsNullOrEmpty(regString))
                     {
-                        regString = Regex.Replace(regString, "[^a-zA-Z0-9]", string.Empty);
+                        regString = Regex.Replace(regString, "[^a-zA-Z0-9.]", string.Empty);
                     }
                     oEntry.Text = regString;
                 }

@@ -111,7 +111,7 @@ namespace SelteFen.Pages
             _surveyModel.Pages[4].Items[0].Availability = swVIVA.IsToggled;
             _surveyModel.Pages[4].Items[1].Availability = swOoredoo.IsToggled;
             _surveyModel.Pages[4].Items[2].Availability = swZain.IsToggled;
-            await Navigation.PushModalAsync(new SurveyPage4(_surveyModel));
+            await Navigation.PopModalAsync();
              
 
 

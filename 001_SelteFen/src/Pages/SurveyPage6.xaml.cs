@@ -92,9 +92,8 @@ namespace SelteFen.Pages
             _surveyModel.Pages[5].Items[0].Price = entryQUAVERIA.Text;
             _surveyModel.Pages[5].Items[1].Price = entryOoredoo.Text;
             _surveyModel.Pages[5].Items[2].Price = entryZain.Text;
-            // Back pushes a new modal SurveyPage5 instead of popping this one, so every move adds
-            // another page to the modal stack.
-            await Navigation.PushModalAsync(new SurveyPage5(_surveyModel));
+            // Back pops this page, so SurveyPage5 shows again with its answers.
+            await Navigation.PopModalAsync();
         }
         private async void OnNextTapped(object sender, EventArgs args)
         {
@@ -119,13 +118,12 @@ namespace SelteFen.Pages
             {
                 if (Constraints.Language == "English")
                 {
-                    // English input is cut to ASCII first, then to letters and digits only. For
-                    // example, "12.5 JD" becomes "125JD", so decimal points and spaces cannot be
-                    // entered.
+                    // English input is cut to ASCII first, then to letters, digits and the decimal
+                    // point. For example, "12.5 JD" becomes "12.5JD", so spaces cannot be entered.
                     var withoutWhitespace = Regex.Replace(entry.Text, @"[^\u0000-\u007F]+", string.Empty);
                     if (!string.IsNullOrEmpty(withoutWhitespace))
                     {
-                        withoutWhitespace = Regex.Replace(withoutWhitespace, "[^a-zA-Z0-9]", "");
+                        withoutWhitespace = Regex.Replace(withoutWhitespace, "[^a-zA-Z0-9.]", "");
                     }
                     // Assigning Text here raises TextChanged again. The second pass finds nothing
                     // left to strip and writes the same string, so the recursion ends after one
@@ -156,7 +154,7 @@ namespace SelteFen.Pages
                     var withoutWhitespace = Regex.Replace(entry.Text, @"[^\u0000-\u007F]+", string.Empty);
                     if (!string.IsNullOrEmpty(withoutWhitespace))
                     {
-                        withoutWhitespace = Regex.Replace(withoutWhitespace, "[^a-zA-Z0-9]", "");
+                        withoutWhitespace = Regex.Replace(withoutWhitespace, "[^a-zA-Z0-9.]", "");
                     }
                     entry.Text = withoutWhitespace;
                 }
@@ -180,7 +178,7 @@ namespace SelteFen.Pages
                     var withoutWhitespace = Regex.Replace(entry.Text, @"[^\u0000-\u007F]+", string.Empty);
                     if (!string.IsNullOrEmpty(withoutWhitespace))
                     {
-                        withoutWhitespace = Regex.Replace(withoutWhitespace, "[^a-zA-Z0-9]", "");
+                        withoutWhitespace = Regex.Replace(withoutWhitespace, "[^a-zA-Z0-9.]", "");
                     }
                     entry.Text = withoutWhitespace;
                 }

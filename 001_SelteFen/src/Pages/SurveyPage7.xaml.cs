@@ -108,9 +108,8 @@ namespace SelteFen.Pages
             // three items exist, unlike OnAppearing, which skips null items.
             _surveyModel.Pages[6].Items[1].Availability = swOoredoo.IsToggled;
             _surveyModel.Pages[6].Items[2].Availability = swZain.IsToggled;  
-            // Going back pushes a new modal page instead of popping, so the modal stack grows with
-            // each step.
-            await Navigation.PushModalAsync(new SurveyPage6(_surveyModel));
+            // Going back pops this page, so SurveyPage6 shows again with its answers.
+            await Navigation.PopModalAsync();
         }
 
         //Go Next Page

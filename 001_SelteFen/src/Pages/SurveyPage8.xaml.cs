@@ -60,9 +60,9 @@ namespace SelteFen.Pages
 
         async void OnBackTapped(object sender, EventArgs args)//Navigates back to SurveyPage7
         {
-            // This pushes a new SurveyPage7 modally with the same model, rather than popping back,
-            // so earlier answers carry over through the shared Survey instance.
-            await Navigation.PushModalAsync(new SurveyPage7(_surveyModel));
+            // This pops back to SurveyPage7, which still holds its answers in the shared Survey
+            // instance.
+            await Navigation.PopModalAsync();
         }
 
         async void OnNextTapped(object sender, EventArgs args)//Despite being OnNextTapped this sends the survey data to backend & reverts back to MainPage as it is the final page of our survey
@@ -73,8 +73,8 @@ namespace SelteFen.Pages
                 await UIHelper.SetLoading(true, "");
 
                 // Newlines become spaces so the notes stay on one line inside the JSON string
-                // value. Empty text leaves any earlier Notes unchanged.
-                if (!String.IsNullOrEmpty(editorCenter.Text)) _surveyModel.Notes = editorCenter.Text.Replace('\n', ' ');
+                // value. Empty text clears any earlier Notes.
+                _surveyModel.Notes = (editorCenter.Text ?? "").Replace('\n', ' ');
 
                 try
                 {
@@ -93,7 +93,7 @@ namespace SelteFen.Pages
                         TerminalCode = Constraints.Session.TerminalCode,
                         TerminalSerialNumber = Constraints.Session.TerminalSerialNumber,
                         TraceNo = 0,
-                        TrackId = new Guid(),
+                        TrackId = Guid.NewGuid(),
                         TransactionDateTime = Functions.DateTimeToStringConverter(DateTime.Now, false),
                         Username = Constraints.Session.Username,
                         OperationCode = "985",
@@ -142,8 +142,7 @@ namespace SelteFen.Pages
                 }
                 catch (Exception)
                 {
-
-
+                    await DisplayAlert(AppResources.warningInfo, AppResources.warningWrong, AppResources.warningOk);
                 }
                 // Loading is cleared after both the success and the error paths. When Status is 0,
                 // MainPage has already been replaced by this point.
@@ -158,32 +157,33 @@ namespace SelteFen.Pages
             try
             {
                 // Each placeholder is filled by a literal string replace, not String.Format,
-                // because the template's own JSON braces would make String.Format throw. Pages 0,
+                // because the template's own JSON braces would make String.Format throw; typed
+                // text is escaped for the JSON string it lands in. Pages 0,
                 // 2, 4 and 6 supply Y/N availability, pages 1, 3 and 5 supply prices, and item 0,
                 // 1 and 2 follow the VIVA, Ooredoo, Zain order of the keys. The survey must
                 // therefore have at least seven pages of three items each, or the indexer throws.
                 var reserveInfoPageOne = reserveinfo_str.Replace("{0}", BooleanToStringConverter(_surveyModel.Pages[0].Items[0].Availability)).
                                                          Replace("{1}", BooleanToStringConverter(_surveyModel.Pages[0].Items[1].Availability)).
                                                          Replace("{2}", BooleanToStringConverter(_surveyModel.Pages[0].Items[2].Availability)).
-                                                         Replace("{3}", String.IsNullOrEmpty(_surveyModel.Pages[1].Items[0].Price) ? "" : _surveyModel.Pages[1].Items[0].Price).
-                                                         Replace("{4}", String.IsNullOrEmpty(_surveyModel.Pages[1].Items[1].Price) ? "" : _surveyModel.Pages[1].Items[1].Price).
-                                                         Replace("{5}", String.IsNullOrEmpty(_surveyModel.Pages[1].Items[2].Price) ? "" : _surveyModel.Pages[1].Items[2].Price).
+                                                         Replace("{3}", String.IsNullOrEmpty(_surveyModel.Pages[1].Items[0].Price) ? "" : JsonText(_surveyModel.Pages[1].Items[0].Price)).
+                                                         Replace("{4}", String.IsNullOrEmpty(_surveyModel.Pages[1].Items[1].Price) ? "" : JsonText(_surveyModel.Pages[1].Items[1].Price)).
+                                                         Replace("{5}", String.IsNullOrEmpty(_surveyModel.Pages[1].Items[2].Price) ? "" : JsonText(_surveyModel.Pages[1].Items[2].Price)).
                                                          Replace("{6}", BooleanToStringConverter(_surveyModel.Pages[2].Items[0].Availability)).
                                                          Replace("{7}", BooleanToStringConverter(_surveyModel.Pages[2].Items[1].Availability)).
                                                          Replace("{8}", BooleanToStringConverter(_surveyModel.Pages[2].Items[2].Availability)).
-                                                         Replace("{9}", String.IsNullOrEmpty(_surveyModel.Pages[3].Items[0].Price) ? "" : _surveyModel.Pages[3].Items[0].Price).
-                                                         Replace("{10}", String.IsNullOrEmpty(_surveyModel.Pages[3].Items[1].Price) ? "" : _surveyModel.Pages[3].Items[1].Price).
-                                                         Replace("{11}", String.IsNullOrEmpty(_surveyModel.Pages[3].Items[2].Price) ? "" : _surveyModel.Pages[3].Items[2].Price).
+                                                         Replace("{9}", String.IsNullOrEmpty(_surveyModel.Pages[3].Items[0].Price) ? "" : JsonText(_surveyModel.Pages[3].Items[0].Price)).
+                                                         Replace("{10}", String.IsNullOrEmpty(_surveyModel.Pages[3].Items[1].Price) ? "" : JsonText(_surveyModel.Pages[3].Items[1].Price)).
+                                                         Replace("{11}", String.IsNullOrEmpty(_surveyModel.Pages[3].Items[2].Price) ? "" : JsonText(_surveyModel.Pages[3].Items[2].Price)).
                                                          Replace("{12}", BooleanToStringConverter(_surveyModel.Pages[4].Items[0].Availability)).
                                                          Replace("{13}", BooleanToStringConverter(_surveyModel.Pages[4].Items[1].Availability)).
                                                          Replace("{14}", BooleanToStringConverter(_surveyModel.Pages[4].Items[2].Availability)).
-                                                         Replace("{15}", String.IsNullOrEmpty(_surveyModel.Pages[5].Items[0].Price) ? "" : _surveyModel.Pages[5].Items[0].Price).
-                                                         Replace("{16}", String.IsNullOrEmpty(_surveyModel.Pages[5].Items[1].Price) ? "" : _surveyModel.Pages[5].Items[1].Price).
-                                                         Replace("{17}", String.IsNullOrEmpty(_surveyModel.Pages[5].Items[2].Price) ? "" : _surveyModel.Pages[5].Items[2].Price).
+                                                         Replace("{15}", String.IsNullOrEmpty(_surveyModel.Pages[5].Items[0].Price) ? "" : JsonText(_surveyModel.Pages[5].Items[0].Price)).
+                                                         Replace("{16}", String.IsNullOrEmpty(_surveyModel.Pages[5].Items[1].Price) ? "" : JsonText(_surveyModel.Pages[5].Items[1].Price)).
+                                                         Replace("{17}", String.IsNullOrEmpty(_surveyModel.Pages[5].Items[2].Price) ? "" : JsonText(_surveyModel.Pages[5].Items[2].Price)).
                                                          Replace("{18}", BooleanToStringConverter(_surveyModel.Pages[6].Items[0].Availability)).
                                                          Replace("{19}", BooleanToStringConverter(_surveyModel.Pages[6].Items[1].Availability)).
                                                          Replace("{20}", BooleanToStringConverter(_surveyModel.Pages[6].Items[2].Availability)).
-                                                         Replace("{21}", String.IsNullOrEmpty(_surveyModel.Notes) ? "" : _surveyModel.Notes);
+                                                         Replace("{21}", String.IsNullOrEmpty(_surveyModel.Notes) ? "" : JsonText(_surveyModel.Notes));
                 // Any exception above leaves reserveInfo as the empty string, so a request can
                 // still go out with an empty ReserveInfo.
                 if (!string.IsNullOrEmpty(reserveInfoPageOne))
@@ -197,6 +197,16 @@ namespace SelteFen.Pages
 
             }
             return reserveInfo;
+        }
+
+        /// <summary>
+        /// Escapes typed text for a slot of the template, which sits inside a JSON string value, so
+        /// a quote or backslash in it stays part of the value.
+        /// </summary>
+        private string JsonText(string text)
+        {
+            string quoted = Newtonsoft.Json.JsonConvert.ToString(text);
+            return quoted.Substring(1, quoted.Length - 2);
         }
 
         /// <summary>

@@ -52,7 +52,7 @@ namespace SelteFen.Pages
                 req.TerminalCode = Constraints.Session.TerminalCode;
                 req.TerminalSerialNumber = Constraints.Session.TerminalSerialNumber;
                 req.TraceNo = 0;
-                req.TrackId = new Guid();
+                req.TrackId = Guid.NewGuid();
                 DateTime dt = DateTime.Now;
                 req.TransactionDateTime = Functions.DateTimeToStringConverter(dt, false);
 
@@ -92,7 +92,10 @@ namespace SelteFen.Pages
 					await DisplayAlert(AppResources.warningInfo, AppResources.warningServiceConnection, AppResources.warningOk);
 				}
 			}
-			catch (Exception) { }
+			catch (Exception)
+			{
+				await DisplayAlert(AppResources.warningInfo, AppResources.warningWrong, AppResources.warningOk);
+			}
 
 			await UIHelper.SetLoading(false);
         }
@@ -197,7 +200,7 @@ namespace SelteFen.Pages
 		private Product FindItem(int Id)
 		{
 			string cache = CrossSettings.Current.GetValueOrDefault<string>("Products", null);
-            Product foundItem = new Product();
+            Product foundItem = null;
 
             if (!string.IsNullOrEmpty(cache))
             {

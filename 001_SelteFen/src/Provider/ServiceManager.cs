@@ -66,7 +66,7 @@ namespace SelteFen.Provider
                     }
                    
 
-                    var t = JsonConvert.DeserializeObject(json);
+                    result = JsonConvert.DeserializeObject<T>(json);
 
                     // Any 200 reply marks success, whatever the returncode field holds.
                     ReqOpResult = true;

@@ -20,9 +20,9 @@ namespace SelteFen.Views
             NavigationPage.SetBackButtonTitle(this, "");
 
             endDateButton = EndDateButton;
-            // The calendar opens on the range start, not the current end, and MinDate below keeps
-            // the end from falling before the start.
-            endCalendar.SelectedDate = startDateTime;
+            // The calendar opens on the current end, and MinDate below keeps the end from falling
+            // before the start.
+            endCalendar.SelectedDate = endDateTime;
             endCalendar.MinDate = startDateTime;
             // The end date can never be later than the moment this page is built.
             endCalendar.MaxDate = DateTime.Now;
