@@ -47,8 +47,7 @@ namespace SelteFen.Droid
            
             // The status bar is painted solid black on every creation of the activity, before the
             // Forms app is loaded.
-            var win = Window;
-            win.SetStatusBarColor(Android.Graphics.Color.Rgb(0, 0, 0));
+            Window.SetStatusBarColor(Android.Graphics.Color.Black);
 			LoadApplication(new App());
         }
 
@@ -85,17 +84,17 @@ namespace SelteFen.Droid
                     // or moving a page class stops these checks from matching.
                     if (currentPage.ToString() == "SelteFen.Pages.MasterPage")
                     {
-                        var MasterPage = currentPage as Xamarin.Forms.MasterDetailPage;
-                        var DetailPageNavigation = MasterPage.Detail as Xamarin.Forms.NavigationPage;
+                        var masterPage = currentPage as Xamarin.Forms.MasterDetailPage;
+                        var detailNavigation = masterPage.Detail as Xamarin.Forms.NavigationPage;
 
                         // From any of these feature pages, back rebuilds the home screen as a new
                         // MasterPage instead of popping the stack.
-                        if (DetailPageNavigation.CurrentPage.ToString() == "SelteFen.Pages.ConsignOrderNewPage" || DetailPageNavigation.CurrentPage.ToString() == "SelteFen.Pages.SaleOrderPage" || DetailPageNavigation.CurrentPage.ToString() == "SelteFen.Pages.ReturnConsignOrderPage" || DetailPageNavigation.CurrentPage.ToString() == "SelteFen.Pages.ChangeLanguagePage" || DetailPageNavigation.CurrentPage.ToString() == "SelteFen.Pages.ReportsPage" || DetailPageNavigation.CurrentPage.ToString() == "SelteFen.Pages.ProductsPage" || DetailPageNavigation.CurrentPage.ToString() == "SelteFen.Pages.CustomerCarePage" || DetailPageNavigation.CurrentPage.ToString() == "SelteFen.Pages.FeedbackPage" || DetailPageNavigation.CurrentPage.ToString() == "SelteFen.Pages.MerchantVisitPage")
+                        if (detailNavigation.CurrentPage.ToString() == "SelteFen.Pages.ConsignOrderNewPage" || detailNavigation.CurrentPage.ToString() == "SelteFen.Pages.SaleOrderPage" || detailNavigation.CurrentPage.ToString() == "SelteFen.Pages.ReturnConsignOrderPage" || detailNavigation.CurrentPage.ToString() == "SelteFen.Pages.ChangeLanguagePage" || detailNavigation.CurrentPage.ToString() == "SelteFen.Pages.ReportsPage" || detailNavigation.CurrentPage.ToString() == "SelteFen.Pages.ProductsPage" || detailNavigation.CurrentPage.ToString() == "SelteFen.Pages.CustomerCarePage" || detailNavigation.CurrentPage.ToString() == "SelteFen.Pages.FeedbackPage" || detailNavigation.CurrentPage.ToString() == "SelteFen.Pages.MerchantVisitPage")
 
                         {
                             Xamarin.Forms.Application.Current.MainPage = new SelteFen.Pages.MasterPage(new SelteFen.Pages.MainPage());
                         }
-                        else if (DetailPageNavigation.CurrentPage.ToString() == "SelteFen.Pages.MainPage")
+                        else if (detailNavigation.CurrentPage.ToString() == "SelteFen.Pages.MainPage")
                         {
 
                             // On the home page, back asks before closing; the text is Arabic when
@@ -126,8 +125,7 @@ namespace SelteFen.Droid
                             }
 
 
-                            var d = dialog.Create();
-                            d.Show();
+                            dialog.Create().Show();
                         }
                         else
                         {
@@ -137,11 +135,11 @@ namespace SelteFen.Droid
                     }
                     else if (currentPage.ToString() == "Xamarin.Forms.NavigationPage")
                     {
-                        var NavigationPageObj = currentPage as Xamarin.Forms.NavigationPage;
+                        var navigationPage = currentPage as Xamarin.Forms.NavigationPage;
 
                         // Back is swallowed on ForgotPasswordPage; on any other page in a plain
                         // NavigationPage it goes to the base class.
-                        if (NavigationPageObj.CurrentPage.ToString() != "SelteFen.Pages.ForgotPasswordPage")
+                        if (navigationPage.CurrentPage.ToString() != "SelteFen.Pages.ForgotPasswordPage")
                         {
                             base.OnBackPressed();
                         }

@@ -23,8 +23,7 @@ namespace SelteFen.Droid.CustomDependency
 
             var context = global::Xamarin.Forms.Forms.Context;
 
-            var version = context.PackageManager.GetPackageInfo(context.PackageName, 0).VersionName;
-            return version;
+            return context.PackageManager.GetPackageInfo(context.PackageName, 0).VersionName;
 
         }
 

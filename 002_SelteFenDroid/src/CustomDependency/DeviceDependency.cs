@@ -21,9 +21,9 @@ namespace SelteFen.Droid.CustomDependency
 
             try
             {
-                var x = Xamarin.Forms.Forms.Context;
+                var context = Xamarin.Forms.Forms.Context;
 
-                var telMgr = (Android.Telephony.TelephonyManager)x.GetSystemService("phone");
+                var telMgr = (Android.Telephony.TelephonyManager)context.GetSystemService(Android.Content.Context.TelephonyService);
 
                 name = telMgr.NetworkOperatorName;
             }
@@ -35,20 +35,20 @@ namespace SelteFen.Droid.CustomDependency
         /// </summary>
         public string GetImei()
         {
-            string name = "";
+            string imei = "";
 
             try
             {
 
-                var x = Xamarin.Forms.Forms.Context;
+                var context = Xamarin.Forms.Forms.Context;
 
-                var telMgr = (Android.Telephony.TelephonyManager)x.GetSystemService("phone");
-                name = telMgr.DeviceId;
+                var telMgr = (Android.Telephony.TelephonyManager)context.GetSystemService(Android.Content.Context.TelephonyService);
+                imei = telMgr.DeviceId;
             }
 
             catch { }
 
-            return name;
+            return imei;
         }
         /// <summary>
         /// Returns the MAC address of the current Wi-Fi connection, or an empty string on any
@@ -56,24 +56,24 @@ namespace SelteFen.Droid.CustomDependency
         /// </summary>
         public string GetMac()
         {
-            string name = "";
+            string mac = "";
 
             try
             {
                 // Get WiFi and collect Mac address information
 
 
-                var x = Xamarin.Forms.Forms.Context;
+                var context = Xamarin.Forms.Forms.Context;
 
-                Android.Net.Wifi.WifiManager wifiManager = (Android.Net.Wifi.WifiManager)x.GetSystemService("wifi");
+                Android.Net.Wifi.WifiManager wifiManager = (Android.Net.Wifi.WifiManager)context.GetSystemService(Android.Content.Context.WifiService);
                 Android.Net.Wifi.WifiInfo wifiInfo = wifiManager.ConnectionInfo;
-                name = wifiInfo.MacAddress;
+                mac = wifiInfo.MacAddress;
             }
             catch
             {
 
             }
-            return name;
+            return mac;
 
 
         }
@@ -101,8 +101,7 @@ namespace SelteFen.Droid.CustomDependency
         {
             // Dividing by density turns pixels into dp, and the cast truncates. For example, 1080
             // px at density 2.625 gives 411 dp.
-            var dp = (int)((pixelValue) / Android.Content.Res.Resources.System.DisplayMetrics.Density);
-            return dp;
+            return (int)(pixelValue / Android.Content.Res.Resources.System.DisplayMetrics.Density);
         }
 
     }

@@ -30,8 +30,8 @@ namespace SelteFen.Droid.CustomDependency
         public bool IsGPSEnable()
         {
             bool isGpsEnable = true;
-            var lManager = (LocationManager)global::Xamarin.Forms.Forms.Context.GetSystemService(Context.LocationService);
-            if (!lManager.IsProviderEnabled(LocationManager.GpsProvider))
+            var locationManager = (LocationManager)global::Xamarin.Forms.Forms.Context.GetSystemService(Context.LocationService);
+            if (!locationManager.IsProviderEnabled(LocationManager.GpsProvider))
             {
                 isGpsEnable = false;
             }

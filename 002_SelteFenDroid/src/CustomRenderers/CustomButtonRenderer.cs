@@ -54,12 +54,12 @@ namespace SelteFen.Droid.CustomRenderers
                     _normal.SetCornerRadius(radius);
 
                     _pressed = new GradientDrawable();
-                    var attr = new int[] { 16843664 };
+                    var attr = new int[] { Android.Resource.Attribute.ColorActivatedHighlight };
                     var a = Context.ObtainStyledAttributes(attr);
                     // Falls back to gray when the theme does not define the attribute.
-                    var c = a.GetColor(0, Android.Graphics.Color.Gray);
+                    var pressedColor = a.GetColor(0, Android.Graphics.Color.Gray);
                     a.Recycle();
-                    _pressed.SetColor(c);
+                    _pressed.SetColor(pressedColor);
                     _pressed.SetCornerRadius(radius);
 
                     var sld = new StateListDrawable();

@@ -62,11 +62,7 @@ namespace SelteFen.Droid.CustomRenderers
 		{
 			// Uses the device's current culture and the picker's Format, which the base renderer
 			// used to write the text, so the calendar and date order follow the device settings.
-			CultureInfo ar_SA = CultureInfo.CurrentCulture;
-
-			DateTime Dt_Gregorian = DateTime.ParseExact(hijri, Element.Format, ar_SA.DateTimeFormat, DateTimeStyles.AllowInnerWhite);
-
-			return Dt_Gregorian;
+			return DateTime.ParseExact(hijri, Element.Format, CultureInfo.CurrentCulture.DateTimeFormat, DateTimeStyles.AllowInnerWhite);
 		}
 	}
 

@@ -23,10 +23,10 @@ namespace SelteFen.Droid.CustomRenderers
 		protected override void OnElementPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
 		{
 			base.OnElementPropertyChanged(sender, e);
-			var entry = (CustomEditor)sender;
+			var editor = (CustomEditor)sender;
 			// When this flag is set in Arabic, the text is pinned to the start edge again after
 			// each property change.
-			if (Constraints.Language == "Arabic" && entry.HorizontalTextAlignment)
+			if (Constraints.Language == "Arabic" && editor.HorizontalTextAlignment)
 			{
 				Control.Gravity = GravityFlags.Start;
 			}
@@ -38,7 +38,7 @@ namespace SelteFen.Droid.CustomRenderers
 			base.OnElementChanged(e);
 			// Tint lists exist only from API 21. Older versions tint the background drawable with
 			// a color filter instead.
-			if ((int)Build.VERSION.SdkInt >= 21)
+			if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
 			{
 				Control.BackgroundTintList = ColorStateList.ValueOf(Android.Graphics.Color.White);
 			}

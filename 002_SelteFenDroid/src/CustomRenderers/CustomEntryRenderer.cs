@@ -35,7 +35,7 @@ namespace SelteFen.Droid.CustomRenderers
 				}
 
                 // A fully transparent background hides the native background.
-                Control.SetBackgroundColor(Android.Graphics.Color.Argb(0, 0, 0, 0));
+                Control.SetBackgroundColor(Android.Graphics.Color.Transparent);
 			}
 		}
 	}

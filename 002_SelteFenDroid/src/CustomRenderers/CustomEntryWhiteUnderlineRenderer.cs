@@ -42,17 +42,17 @@ namespace SelteFen.Droid.CustomRenderers
                 };
             }
 
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 // From API 21 the underline is tinted black. Older versions apply a white color
                 // filter instead.
-                Control.BackgroundTintList = Android.Content.Res.ColorStateList.ValueOf(Android.Graphics.Color.Rgb(0, 0, 0));
+                Control.BackgroundTintList = Android.Content.Res.ColorStateList.ValueOf(Android.Graphics.Color.Black);
             }
             else
             {
                 Control.Background.SetColorFilter(Android.Graphics.Color.White, PorterDuff.Mode.SrcAtop);
             }
-            Control.SetHintTextColor(Android.Graphics.Color.Rgb(0, 0, 0));
+            Control.SetHintTextColor(Android.Graphics.Color.Black);
         }
 
         protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)

@@ -18,7 +18,6 @@ namespace SelteFen.Droid.CustomRenderers
 
             if (Control != null)
             {
-                var entry = (CustomPicker)sender;
                 Control.Background = Resources.GetDrawable(Resource.Drawable.EV_Stepper_Box);
                 if (Device.Idiom == TargetIdiom.Phone)
                 {

@@ -22,7 +22,7 @@ namespace SelteFen.Droid.CustomRenderers
         protected override void OnElementChanged(ElementChangedEventArgs<CustomRadioButton> e)
         {
             base.OnElementChanged(e);
-            var xfCustomButton = e.NewElement;
+            var model = e.NewElement;
 
             // A new native control is built on every element change. Tag points back to this
             // renderer.
@@ -31,8 +31,8 @@ namespace SelteFen.Droid.CustomRenderers
 
             // A null property name applies every property at once, so the new control starts with
             // the model's current state.
-            RadioButtonPropertyChanged(xfCustomButton, null);
-            radioButton.SetOnClickListener(new ClickListener(xfCustomButton));
+            RadioButtonPropertyChanged(model, null);
+            radioButton.SetOnClickListener(new ClickListener(model));
 
             SetNativeControl(radioButton);
 
@@ -68,8 +68,8 @@ namespace SelteFen.Droid.CustomRenderers
                 _foregroundColor
 
                  };
-                ColorStateList myList = new ColorStateList(states, colors);
-                radioButton.ButtonTintList = myList;
+                ColorStateList colorStateList = new ColorStateList(states, colors);
+                radioButton.ButtonTintList = colorStateList;
             }
             if (propertyName == null || propertyName == CustomRadioButton.TextProperty.PropertyName)
             {
@@ -91,10 +91,10 @@ namespace SelteFen.Droid.CustomRenderers
 
         private class ClickListener : Java.Lang.Object, Android.Views.View.IOnClickListener
         {
-            private CustomRadioButton _myCheckbox;
-            public ClickListener(CustomRadioButton myCheckbox)
+            private CustomRadioButton _myRadioButton;
+            public ClickListener(CustomRadioButton myRadioButton)
             {
-                _myCheckbox = myCheckbox;
+                _myRadioButton = myRadioButton;
 
             }
 
@@ -102,7 +102,7 @@ namespace SelteFen.Droid.CustomRenderers
             {
                 // The model is toggled, not the view. The IsChecked change then comes back through
                 // OnElementPropertyChanged and sets the native Checked state.
-                _myCheckbox.IsChecked = !_myCheckbox.IsChecked;
+                _myRadioButton.IsChecked = !_myRadioButton.IsChecked;
             }
         }
     }

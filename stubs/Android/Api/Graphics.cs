@@ -16,6 +16,10 @@ namespace Android.Graphics
 
         public static Color White => new Color(unchecked((int)0xFFFFFFFF));
 
+        public static Color Black => new Color(unchecked((int)0xFF000000));
+
+        public static Color Transparent => new Color(0);
+
         public static Color Gray => new Color(unchecked((int)0xFF808080));
 
         public static Color Argb(int alpha, int red, int green, int blue) => new Color((alpha & 0xFF) << 24 | (red & 0xFF) << 16 | (green & 0xFF) << 8 | (blue & 0xFF));

@@ -55,6 +55,7 @@ namespace Android
             public const int StateEnabled = 16842910;
             public const int StateChecked = 16842912;
             public const int StatePressed = 16842919;
+            public const int ColorActivatedHighlight = 16843664;
         }
     }
 }
