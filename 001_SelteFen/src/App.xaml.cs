@@ -125,11 +125,11 @@ namespace SelteFen
                 loginModel.TransactionDateTime = Functions.DateTimeToStringConverter(date, false);
                 loginModel.ApplicationVersion = Constraints.ApplicationVersion;
 
-                if (Device.RuntimePlatform == "iOS")
+                if (Device.RuntimePlatform == Device.iOS)
                 {
                     loginModel.TerminalOsType = TerminalOsType.iOS;
                 }
-                else if (Device.RuntimePlatform == "Android")
+                else if (Device.RuntimePlatform == Device.Android)
                 {
                     loginModel.TerminalOsType = TerminalOsType.Android;
                 }

@@ -94,7 +94,7 @@ namespace SelteFen.CustomControls
          /// </summary>
          bool UpdateBasketIfNecessary(string Category, Product Product, string Quantity)
         {
-            bool flag = false;
+            bool merged = false;
             // Any cast failure or a missing detail is swallowed and the method returns false, so a
             // new row is appended instead.
             try
@@ -118,7 +118,7 @@ namespace SelteFen.CustomControls
                         Product product = FindProduct(lblProduct.Text);
                         ConsignOrderDetail det = Constraints.ConsignOrderDetail.Find(x => x.ProductId == product.Id.ToString());
                         det.Quantity = entry.Text;
-                        flag = true; 
+                        merged = true; 
                     }
                 }
                
@@ -128,7 +128,7 @@ namespace SelteFen.CustomControls
 
             }
 
-            return flag;
+            return merged;
         }
 
 
@@ -143,7 +143,7 @@ namespace SelteFen.CustomControls
             // takes the other 10%), take 30 off for spacing, then split by three; a width of 400
             // gives (380*0.9-30)/3 = 104.
             double deviceWidthAfterMargin = (Constraints.DeviceWidth - 20) * 9 / 10 - 30; 
-            double deviceWidth = (deviceWidthAfterMargin) / 3;
+            double columnWidth = (deviceWidthAfterMargin) / 3;
 
             StackLayout HorizontalStack = new StackLayout();
             HorizontalStack.Orientation = StackOrientation.Horizontal;
@@ -158,7 +158,7 @@ namespace SelteFen.CustomControls
                 HorizontalTextAlignment = TextAlignment.Center,
                 VerticalTextAlignment = TextAlignment.Center,
             };
-            lblCategory.WidthRequest = deviceWidth;
+            lblCategory.WidthRequest = columnWidth;
 
             Label lblProduct = new Label()
             {
@@ -167,7 +167,7 @@ namespace SelteFen.CustomControls
                 HorizontalTextAlignment = TextAlignment.Center,
                 VerticalTextAlignment = TextAlignment.Center,
             };
-            lblProduct.WidthRequest = deviceWidth;
+            lblProduct.WidthRequest = columnWidth;
 
             Label lblQuantity = new Label()
             {
@@ -176,7 +176,7 @@ namespace SelteFen.CustomControls
                 HorizontalTextAlignment = TextAlignment.Center,
                 VerticalTextAlignment = TextAlignment.Center,
             };
-            lblQuantity.WidthRequest = deviceWidth;
+            lblQuantity.WidthRequest = columnWidth;
 
 
             //add the contents to horizontal stack
@@ -213,7 +213,7 @@ namespace SelteFen.CustomControls
             HorizontalStack.Spacing = 10;
 
             double deviceWidthAfterMargin = (Constraints.DeviceWidth - 20) * 9 / 10 - 30; 
-            double deviceWidth = (deviceWidthAfterMargin) / 3;
+            double columnWidth = (deviceWidthAfterMargin) / 3;
 
 
             Label lblCategory = new Label()
@@ -223,7 +223,7 @@ namespace SelteFen.CustomControls
                 HorizontalTextAlignment = TextAlignment.Center,
                 VerticalTextAlignment = TextAlignment.Center,
             };
-            lblCategory.WidthRequest = deviceWidth;
+            lblCategory.WidthRequest = columnWidth;
 
             Label lblProduct = new Label()
             {
@@ -232,7 +232,7 @@ namespace SelteFen.CustomControls
                 HorizontalTextAlignment = TextAlignment.Center,
                 VerticalTextAlignment = TextAlignment.Center,
             };
-            lblProduct.WidthRequest = deviceWidth;
+            lblProduct.WidthRequest = columnWidth;
 
             CustomEntry entry = new CustomEntry()
             {
@@ -240,7 +240,7 @@ namespace SelteFen.CustomControls
                 TextColor = Color.Black,
                 HorizontalTextAlignment = TextAlignment.Center
             };
-            entry.WidthRequest = deviceWidth;
+            entry.WidthRequest = columnWidth;
             entry.Keyboard = Keyboard.Numeric;
             // Every row entry, including merged ones, writes its edits straight back to the order
             // detail list.
@@ -251,7 +251,7 @@ namespace SelteFen.CustomControls
             Syncfusion.XForms.Buttons.SfCheckBox CheckBox = null; //Component for iOS
             // Any platform other than iOS gets the Checkbox control, but the Arabic flip below
             // tests for "Android" only, so other platforms go to the SfCheckBox branch.
-            if(Device.RuntimePlatform == "iOS")
+            if(Device.RuntimePlatform == Device.iOS)
             {
                 CheckBox = new Syncfusion.XForms.Buttons.SfCheckBox();
                 CheckBox.CheckedColor = Color.Black;
@@ -275,7 +275,7 @@ namespace SelteFen.CustomControls
                 lblCategory.RotateYTo(180);
                 lblProduct.RotateYTo(180);
                 entry.RotateYTo(180);
-                if (Device.RuntimePlatform == "Android")
+                if (Device.RuntimePlatform == Device.Android)
                 {
                     ConsignCheckbox.RotateYTo(180);
                 }
@@ -286,7 +286,7 @@ namespace SelteFen.CustomControls
             }
 
             //place the checkbox
-            if (Device.RuntimePlatform == "iOS")
+            if (Device.RuntimePlatform == Device.iOS)
             {
                 // The checkbox must be added before the horizontal stack so it stays child 0 and
                 // the stack child 1.
@@ -352,7 +352,7 @@ namespace SelteFen.CustomControls
                 tickImage.RotateYTo(180);
             }
             
-            if (Device.RuntimePlatform == "iOS")
+            if (Device.RuntimePlatform == Device.iOS)
             {
                 trashImage.WidthRequest = Constraints.DeviceWidth * 0.6 / 6.4;
                 trashImage.HeightRequest = Constraints.DeviceHeight * 0.6 / 11.2;
@@ -390,7 +390,7 @@ namespace SelteFen.CustomControls
                 foreach(View child in stackLayout.Children)
                 {
                     AbsoluteLayout absolute = ((StackLayout)child).Children[0] as AbsoluteLayout;
-                    if(Device.RuntimePlatform == "iOS")
+                    if(Device.RuntimePlatform == Device.iOS)
                     {
                         Syncfusion.XForms.Buttons.SfCheckBox CheckBox = (Syncfusion.XForms.Buttons.SfCheckBox)(absolute.Children[0]);
                         if (CheckBox.IsChecked.Value)
@@ -447,8 +447,7 @@ namespace SelteFen.CustomControls
             {
                 // A product is looked up by description, so two products sharing a description
                 // resolve to the first one found.
-                Product product = new Product();
-                product = FindProduct(ProductName);
+                Product product = FindProduct(ProductName);
                 if (product != null)
                 {
                     ConsignOrderDetail ord = Constraints.ConsignOrderDetail.

@@ -101,8 +101,7 @@ namespace SelteFen.Provider
                 if (res.StatusCode == System.Net.HttpStatusCode.OK)
                 {
                     // Only a 200 body is deserialized into T. Otherwise the result stays default.
-                    var json = JsonConvert.DeserializeObject<T>(await res.Content.ReadAsStringAsync());
-                    result = json;
+                    result = JsonConvert.DeserializeObject<T>(await res.Content.ReadAsStringAsync());
 
                     ReqOpResult = true;
                 }

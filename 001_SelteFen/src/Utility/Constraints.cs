@@ -211,14 +211,14 @@ namespace SelteFen.Utility
             // set SpecialChar.
             bool specialCharFlag = System.Text.RegularExpressions.Regex.IsMatch(Password, @"[!@#$%^&*()_+=\[{\]};:<>|./?,-]");
             bool NumericFlag = System.Text.RegularExpressions.Regex.IsMatch(Password, "\\d");
-            bool UpectFlag = System.Text.RegularExpressions.Regex.IsMatch(Password, "[A-Z]");
+            bool UpperFlag = System.Text.RegularExpressions.Regex.IsMatch(Password, "[A-Z]");
             bool LowerFlag = System.Text.RegularExpressions.Regex.IsMatch(Password, "[a-z]");
 
             if (specialCharFlag)
                 info |= PasswordFailure.SpecialChar;
             if (NumericFlag)
                 info |= PasswordFailure.Numeric;
-            if (UpectFlag)
+            if (UpperFlag)
                 info |= PasswordFailure.UpperCase;
             if (LowerFlag)
                 info |= PasswordFailure.LowerCase;
@@ -228,12 +228,10 @@ namespace SelteFen.Utility
 
         public static string LanguageCode()
         {
-            string lang = "en-US";
-
-            return lang;
+            return "en-US";
         }
 
-        public static string DateTimeToStringConverter(DateTime Time, bool Format = false)
+        public static string DateTimeToStringConverter(DateTime Time, bool dateOnly = false)
         {
 
             string timeString = "";
@@ -243,7 +241,7 @@ namespace SelteFen.Utility
             // "9:5:3".
             if (Constraints.Language == "Arabic")
             {
-                if (Format == true)
+                if (dateOnly == true)
                 {
                     timeString = Time.Year.ToString() + "-" + Time.Month.ToString().PadLeft(2, '0') + "-" + Time.Day.ToString().PadLeft(2, '0');
                 }
@@ -255,7 +253,7 @@ namespace SelteFen.Utility
             }
             else
             {
-                if (Format == true)
+                if (dateOnly == true)
                 {
                     // Both of these use the current culture, so the calendar and separators follow
                     // the device settings.
@@ -294,9 +292,7 @@ namespace SelteFen.Utility
         {
             System.Globalization.CultureInfo ci = new System.Globalization.CultureInfo("ar-SA");
 
-            DateTime dt = DateTime.ParseExact(hijri, "MM/dd/yyyy", ci.DateTimeFormat, System.Globalization.DateTimeStyles.AllowInnerWhite);
-
-            return dt;
+            return DateTime.ParseExact(hijri, "MM/dd/yyyy", ci.DateTimeFormat, System.Globalization.DateTimeStyles.AllowInnerWhite);
         }
 
         /// <summary>
@@ -307,9 +303,7 @@ namespace SelteFen.Utility
         {
             System.Globalization.CultureInfo ci = new System.Globalization.CultureInfo("en-US");
 
-            DateTime dt = DateTime.ParseExact(gregorian, "dd/MM/yyyy", ci.DateTimeFormat, System.Globalization.DateTimeStyles.AllowInnerWhite);
-
-            return dt;
+            return DateTime.ParseExact(gregorian, "dd/MM/yyyy", ci.DateTimeFormat, System.Globalization.DateTimeStyles.AllowInnerWhite);
         }
 
 

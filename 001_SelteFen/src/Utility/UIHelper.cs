@@ -27,9 +27,9 @@ namespace SelteFen.Utility
             }
         }
 
-        private async Task Delay(int milisecond)
+        private async Task Delay(int milliseconds)
         {
-            await Task.Delay(milisecond);
+            await Task.Delay(milliseconds);
         }
 
         /// <summary>
