@@ -13,7 +13,7 @@ namespace SelteFen.Pages
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class ChangeLanguagePage : ContentPage
 	{
-		public bool flag ,engFlag,arbFlag;
+		public bool isInitialized ,engFlag,arbFlag;
 
         protected async override void OnAppearing()
         {
@@ -52,7 +52,7 @@ namespace SelteFen.Pages
 			imgArabicCheck.WidthRequest = Constraints.DeviceWidth * 0.5 / 6.4;
 			// On iOS the checkboxes are hidden and disabled, and tappable images act in their
 			// place. arbFlag and engFlag hold the choice there.
-			if (Xamarin.Forms.Device.RuntimePlatform == "iOS")
+			if (Xamarin.Forms.Device.RuntimePlatform == Xamarin.Forms.Device.iOS)
 			{
 				checkboxArabic.IsVisible = false;
 				checkboxEnglish.IsVisible = false;
@@ -64,14 +64,14 @@ namespace SelteFen.Pages
 
 			stkLanguage1.HeightRequest = Constraints.DeviceHeight / 15;
             stkLanguage2.HeightRequest = Constraints.DeviceHeight / 15;
-            // CreateModel sets the initial checkbox states. flag is set only afterwards, so the
+            // CreateModel sets the initial checkbox states. isInitialized is set only afterwards, so the
             // Android handlers ignore the Checked events those assignments raise.
             CreateModel();
-            flag = true;
+            isInitialized = true;
             // For a 1080 by 640 screen, the button is about 63.5 high (1080 / 17) and about 182.9
             // wide (640 / 3.5).
-            imgOk.HeightRequest = Constraints.DeviceHeight * 1.0 / 17;
-            imgOk.WidthRequest = Constraints.DeviceWidth * 1.0 / 3.5;
+            imgOk.HeightRequest = Constraints.DeviceHeight / 17;
+            imgOk.WidthRequest = Constraints.DeviceWidth / 3.5;
             var value = DependencyService.Get<ILocationHelper>().IsGPSEnable();
             if (value == true)
             {
@@ -188,7 +188,7 @@ namespace SelteFen.Pages
                     {
                         checkboxEnglish.IsChecked = false;
                         checkboxArabic.IsChecked = true;
-                        if (Xamarin.Forms.Device.RuntimePlatform == "iOS")
+                        if (Xamarin.Forms.Device.RuntimePlatform == Xamarin.Forms.Device.iOS)
                         {
                             imgArabicCheck.Source = ImageSource.FromFile("checkbox.png");
                             imgEnglishCheck.Source = ImageSource.FromFile("unCheckbox.png");
@@ -205,7 +205,7 @@ namespace SelteFen.Pages
                         checkboxArabic.IsChecked = false;
                         checkboxEnglish.IsChecked = true;
 
-                        if (Xamarin.Forms.Device.RuntimePlatform == "iOS")
+                        if (Xamarin.Forms.Device.RuntimePlatform == Xamarin.Forms.Device.iOS)
                         {
                             imgArabicCheck.Source = ImageSource.FromFile("unCheckbox.png");
                             imgEnglishCheck.Source = ImageSource.FromFile("checkbox.png");
@@ -224,7 +224,7 @@ namespace SelteFen.Pages
                     checkboxArabic.IsChecked = false;
                     checkboxEnglish.IsChecked = true;
 
-                    if (Xamarin.Forms.Device.RuntimePlatform == "iOS")
+                    if (Xamarin.Forms.Device.RuntimePlatform == Xamarin.Forms.Device.iOS)
                     {
                         imgArabicCheck.Source = ImageSource.FromFile("unCheckbox.png");
                         imgEnglishCheck.Source = ImageSource.FromFile("checkbox.png");
@@ -235,7 +235,7 @@ namespace SelteFen.Pages
 
         private void onCheckedArabic(object sender, EventArgs e)
         {
-            if (Xamarin.Forms.Device.RuntimePlatform == "iOS")
+            if (Xamarin.Forms.Device.RuntimePlatform == Xamarin.Forms.Device.iOS)
             {
                 imgArabicCheck.Source = ImageSource.FromFile("checkbox.png");
                 imgEnglishCheck.Source = ImageSource.FromFile("unCheckbox.png");
@@ -246,7 +246,7 @@ namespace SelteFen.Pages
             {
                 // Android handlers keep exactly one language checked. Unchecking the only checked
                 // box checks it again, and checking one unchecks the other.
-                if (!flag)
+                if (!isInitialized)
                     return;
                 if (!checkboxArabic.IsChecked && !checkboxEnglish.IsChecked)
                 {
@@ -261,7 +261,7 @@ namespace SelteFen.Pages
         }
         private void onCheckedEnglish(object sender, EventArgs e)
         {
-            if (Xamarin.Forms.Device.RuntimePlatform == "iOS")
+            if (Xamarin.Forms.Device.RuntimePlatform == Xamarin.Forms.Device.iOS)
             {
                 imgArabicCheck.Source = ImageSource.FromFile("unCheckbox.png");
                 imgEnglishCheck.Source = ImageSource.FromFile("checkbox.png");
@@ -270,7 +270,7 @@ namespace SelteFen.Pages
             }
             else
             {
-                if (!flag)
+                if (!isInitialized)
                     return;
                 if (!checkboxArabic.IsChecked && !checkboxEnglish.IsChecked)
                 {
@@ -297,7 +297,7 @@ namespace SelteFen.Pages
         private async void OnOkTapped(object sender, EventArgs args)
         {
 
-            if (Xamarin.Forms.Device.RuntimePlatform == "iOS")
+            if (Xamarin.Forms.Device.RuntimePlatform == Xamarin.Forms.Device.iOS)
             {
                 if (arbFlag)
                 {

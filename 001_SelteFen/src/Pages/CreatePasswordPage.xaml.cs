@@ -281,8 +281,7 @@ namespace SelteFen.Pages
 
 					time -= 1;
 					TimeSpan t = TimeSpan.FromSeconds(time);
-					string answer = string.Format("{0:D2}:{1:D2}", t.Minutes, t.Seconds);
-					lblTimer.Text = string.Format("{0}", answer);
+					lblTimer.Text = string.Format("{0:D2}:{1:D2}", t.Minutes, t.Seconds);
 
 					if (time <= 60 && warningFlag)
 					{

@@ -21,8 +21,8 @@ namespace SelteFen.Pages
         /// </summary>
         bool checkboxFlagIOS;
         ServiceManager<LoginResponseModel> manager = new ServiceManager<LoginResponseModel>();
-        ServiceManager<GetMerchantResponseModel> manager2 = new ServiceManager<GetMerchantResponseModel>();
-        ServiceManager<GetPhysicalProductResponseModel> manager3 = new ServiceManager<GetPhysicalProductResponseModel>();
+        ServiceManager<GetMerchantResponseModel> merchantManager = new ServiceManager<GetMerchantResponseModel>();
+        ServiceManager<GetPhysicalProductResponseModel> productManager = new ServiceManager<GetPhysicalProductResponseModel>();
         #endregion
 
         #region #Constractor
@@ -260,28 +260,28 @@ namespace SelteFen.Pages
                                 request.TrackId = Guid.NewGuid();
                                 request.TransactionDateTime = Functions.DateTimeToStringConverter(date, false);
 
-                                var resultMerchant = await manager2.Post<GetMerchantRequestModel>("GetMerchants", request, Constraints.BaseServiceEndpoint);
+                                var resultMerchant = await merchantManager.Post<GetMerchantRequestModel>("GetMerchants", request, Constraints.BaseServiceEndpoint);
 
                                 if (resultMerchant != null)
                                 {
                                     if (resultMerchant.Status == 0)
                                     {
-                                        GetPhysicalProductRequestModel request2 = new GetPhysicalProductRequestModel();
-                                        request2.Username = entryUserName.Text;
-                                        request2.Password = entryPassword.Text;
-                                        request2.DealerCode = entryTellerCode.Text;
-                                        request2.TerminalCode = entryTerminalCode.Text;
-                                        request2.TerminalSerialNumber = entryTerminalCode.Text;
-                                        request2.LanguageCode = Functions.LanguageCode();
-                                        request2.DistributorCode = "";
-                                        request2.Latitude = 0;
-                                        request2.Longitude = 0;
-                                        request2.ReserveInfo = "";
-                                        request2.TraceNo = 0;
-                                        request2.TrackId = Guid.NewGuid();
-                                        request2.TransactionDateTime = Functions.DateTimeToStringConverter(date, false);
+                                        GetPhysicalProductRequestModel productRequest = new GetPhysicalProductRequestModel();
+                                        productRequest.Username = entryUserName.Text;
+                                        productRequest.Password = entryPassword.Text;
+                                        productRequest.DealerCode = entryTellerCode.Text;
+                                        productRequest.TerminalCode = entryTerminalCode.Text;
+                                        productRequest.TerminalSerialNumber = entryTerminalCode.Text;
+                                        productRequest.LanguageCode = Functions.LanguageCode();
+                                        productRequest.DistributorCode = "";
+                                        productRequest.Latitude = 0;
+                                        productRequest.Longitude = 0;
+                                        productRequest.ReserveInfo = "";
+                                        productRequest.TraceNo = 0;
+                                        productRequest.TrackId = Guid.NewGuid();
+                                        productRequest.TransactionDateTime = Functions.DateTimeToStringConverter(date, false);
 
-                                        var resultProduct = await manager3.Post<GetPhysicalProductRequestModel>("GetPhysicalProducts", request2, Constraints.BaseServiceEndpoint);
+                                        var resultProduct = await productManager.Post<GetPhysicalProductRequestModel>("GetPhysicalProducts", productRequest, Constraints.BaseServiceEndpoint);
 
                                         if (resultProduct != null)
                                         {

@@ -96,25 +96,24 @@ namespace SelteFen.Pages
 
             try
             {
-                var o = new GetPhysicalStockRequestModel();
+                var request = new GetPhysicalStockRequestModel();
 
-                o.DealerCode = Constraints.Session.DealerCode;
-                o.DistributorCode = Constraints.Session.DistributorCode;
-                o.LanguageCode = Functions.LanguageCode();
-                o.Latitude = 0;
-                o.Longitude = 0;
-                o.Password = Constraints.Session.Password;
-                o.ReserveInfo = "";
-                o.TerminalCode = Constraints.Session.TerminalCode;
-                o.TerminalSerialNumber = Constraints.Session.TerminalSerialNumber;
-                o.TraceNo = 0;
-                o.TrackId = Guid.NewGuid();
-                var date2 = DateTime.Now;
-                o.TransactionDateTime = Functions.DateTimeToStringConverter(date2, false);
+                request.DealerCode = Constraints.Session.DealerCode;
+                request.DistributorCode = Constraints.Session.DistributorCode;
+                request.LanguageCode = Functions.LanguageCode();
+                request.Latitude = 0;
+                request.Longitude = 0;
+                request.Password = Constraints.Session.Password;
+                request.ReserveInfo = "";
+                request.TerminalCode = Constraints.Session.TerminalCode;
+                request.TerminalSerialNumber = Constraints.Session.TerminalSerialNumber;
+                request.TraceNo = 0;
+                request.TrackId = Guid.NewGuid();
+                request.TransactionDateTime = Functions.DateTimeToStringConverter(DateTime.Now, false);
 
                 // The sale order page is pushed only after the stock request completes. If the
                 // request throws, the exception is caught, no page is pushed and the user is told.
-                var result = await manager.Post<GetPhysicalStockRequestModel>("GetPhysicalStock", o, Constraints.BaseServiceEndpoint);
+                var result = await manager.Post<GetPhysicalStockRequestModel>("GetPhysicalStock", request, Constraints.BaseServiceEndpoint);
 
                 await Navigation.PushAsync(new SaleOrderPage(result));
             }

@@ -54,7 +54,7 @@ namespace SelteFen.Pages
 
             Title = "SALESMAN";
             // The menu icon file is set only on iOS.
-            if (Device.RuntimePlatform == "iOS")
+            if (Device.RuntimePlatform == Device.iOS)
             {
                 Icon = new FileImageSource { File = "menuicon@3x.png" };
             }
@@ -284,7 +284,7 @@ namespace SelteFen.Pages
         {
             // No service provider is passed, so the text lookup has to resolve the key without
             // one.
-            return (string)((IMarkupExtension)new Localization.TranslateExtension { Text = key }).ProvideValue(null);
+            return (string)new Localization.TranslateExtension { Text = key }.ProvideValue(null);
         }
         #endregion
 

@@ -66,15 +66,15 @@ namespace SelteFen.Pages
 
 		async void onSelected(object sender, SelectedItemChangedEventArgs e)
 		{
-			var onListView = (ListView)sender;
-			if (onListView.SelectedItem != null)
+			var listView = (ListView)sender;
+			if (listView.SelectedItem != null)
 			{
-				ListReportModel model = (ListReportModel)e.SelectedItem;
+				ListReportModel selectedItem = (ListReportModel)e.SelectedItem;
 				if (Constraints.Language == "Arabic")
 				{
 					// The case labels must equal lblChangeLanguage's text for each language, or
 					// selecting the row does nothing.
-					switch (model.ImageName)
+					switch (selectedItem.ImageName)
 					{
 						case "تغيير اللغة":
 							await Navigation.PushAsync(new ChangeLanguagePage());
@@ -83,7 +83,7 @@ namespace SelteFen.Pages
 				}
 				else
 				{
-					switch (model.Text)
+					switch (selectedItem.Text)
 					{
 						case "Change Language":
 							await Navigation.PushAsync(new ChangeLanguagePage());
