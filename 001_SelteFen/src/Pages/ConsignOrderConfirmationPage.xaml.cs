@@ -17,8 +17,8 @@ namespace SelteFen.Pages
         /// Two managers, one per response type: the provision call must finish before the order
         /// call can be built.
         /// </summary>
-        ServiceManager<GetProvisionResponseModel> manager1 = new ServiceManager<GetProvisionResponseModel>();
-        ServiceManager<ConsignOrderResponseModel> manager2 = new ServiceManager<ConsignOrderResponseModel>();
+        ServiceManager<GetProvisionResponseModel> provisionManager = new ServiceManager<GetProvisionResponseModel>();
+        ServiceManager<ConsignOrderResponseModel> orderManager = new ServiceManager<ConsignOrderResponseModel>();
 
         List<ConsignOrderDetail> ConsignList = new List<ConsignOrderDetail>();
         public ConsignOrderConfirmationPage(List<ConsignOrderDetail> List)
@@ -84,7 +84,7 @@ namespace SelteFen.Pages
             getProvisionRequestModel.TransactionDateTime = Functions.DateTimeToStringConverter(DateTime.Now, false);
             getProvisionRequestModel.Username = Constraints.Session.Username;
 
-            var result = await manager1.Post<GetProvisionRequestModel>("GetProvision", getProvisionRequestModel, Constraints.BaseServiceEndpoint);
+            var result = await provisionManager.Post<GetProvisionRequestModel>("GetProvision", getProvisionRequestModel, Constraints.BaseServiceEndpoint);
 
             // A null result is treated as a connection failure, separate from a service error that
             // returns a Status.
@@ -115,16 +115,16 @@ namespace SelteFen.Pages
                     consignOrderRequestModel.ApplicationVersion = Constraints.ApplicationVersion;
                     // Only iOS and Android are mapped. On any other platform TerminalOsType keeps
                     // the model's default value.
-                    if (Device.RuntimePlatform == "iOS")
+                    if (Device.RuntimePlatform == Device.iOS)
                     {
                         consignOrderRequestModel.TerminalOsType = TerminalOsType.iOS;
                     }
-                    else if (Device.RuntimePlatform == "Android")
+                    else if (Device.RuntimePlatform == Device.Android)
                     {
                         consignOrderRequestModel.TerminalOsType = TerminalOsType.Android;
                     }
 
-                    var resultOrder = await manager2.Post<ConsignOrderRequestModel>("ConsignOrder", consignOrderRequestModel, Constraints.BaseServiceEndpoint);
+                    var resultOrder = await orderManager.Post<ConsignOrderRequestModel>("ConsignOrder", consignOrderRequestModel, Constraints.BaseServiceEndpoint);
 
                     if (resultOrder != null)
                     {

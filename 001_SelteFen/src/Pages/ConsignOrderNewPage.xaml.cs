@@ -138,12 +138,12 @@ namespace SelteFen.Pages
             // The flag must be set before the text is changed, because that change raises
             // OnSearchChanged, which consumes the flag and skips one pass. Text that is already
             // empty does not change, so the flag is not set then.
-            flag = entrySearchBar.Text != "";
+            ignoreNextSearchChange = entrySearchBar.Text != "";
             entrySearchBar.Text = "";
-            var picker = (string)pickerCategory.SelectedItem;
-            if (!String.IsNullOrEmpty(picker))
+            var category = (string)pickerCategory.SelectedItem;
+            if (!String.IsNullOrEmpty(category))
             {
-                var products = FindProductsOfCategory(picker);
+                var products = FindProductsOfCategory(category);
                 if (products != null && products.Count > 0)
                 {
                     pickerProCat.Items.Clear();
@@ -162,7 +162,7 @@ namespace SelteFen.Pages
             var product = (string)pickerProCat.SelectedItem;
             if (!String.IsNullOrEmpty(product))
             {
-                flag = true;
+                ignoreNextSearchChange = true;
                 entrySearchBar.Text = product;
             }
         }
@@ -170,12 +170,12 @@ namespace SelteFen.Pages
         /// This is set just before a programmatic change to the search text, so the TextChanged it
         /// causes is ignored once.
         /// </summary>
-        bool flag;
+        bool ignoreNextSearchChange;
         void OnSearchChanged(object sender, TextChangedEventArgs e)
         {
-            if (flag)
+            if (ignoreNextSearchChange)
             {
-                flag = false;
+                ignoreNextSearchChange = false;
                 return;
             }
 
@@ -248,24 +248,24 @@ namespace SelteFen.Pages
         /// Matches products in the selected category whose description starts with the text,
         /// ignoring case, e.g. "ab" matches "ABC".
         /// </summary>
-        List<Product> FindRelevantProducts(string Product)
+        List<Product> FindRelevantProducts(string searchText)
         {
-            List<ProductCategory> temp = new List<ProductCategory>();
+            List<ProductCategory> categories = new List<ProductCategory>();
             List<Product> outcome = new List<Product>();
             try
             {
                 if (ProductCategory.Count > 0)
                 {
-                    temp = ProductCategory.FindAll(x => x.Description == (string)pickerCategory.SelectedItem);
+                    categories = ProductCategory.FindAll(x => x.Description == (string)pickerCategory.SelectedItem);
                 }
             }
             catch (Exception ex)
             {
 
             }
-            if (temp != null && temp.Count > 0)
+            if (categories != null && categories.Count > 0)
             {
-                outcome = temp.Select(j => j.Products).SelectMany(r => r.Where(y => y.Description.ToUpper().StartsWith(Product.ToUpper()))).ToList();
+                outcome = categories.Select(j => j.Products).SelectMany(r => r.Where(y => y.Description.ToUpper().StartsWith(searchText.ToUpper()))).ToList();
             }
 
             return outcome;

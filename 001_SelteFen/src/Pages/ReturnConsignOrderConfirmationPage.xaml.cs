@@ -17,9 +17,9 @@ namespace SelteFen.Pages
             base.OnAppearing();
         }
 
-        ServiceManager<GetProvisionResponseModel> manager1 = new ServiceManager<GetProvisionResponseModel>();
+        ServiceManager<GetProvisionResponseModel> provisionManager = new ServiceManager<GetProvisionResponseModel>();
 
-        ServiceManager<ReturnConsignOrderResponseModel> manager2 = new ServiceManager<ReturnConsignOrderResponseModel>();
+        ServiceManager<ReturnConsignOrderResponseModel> orderManager = new ServiceManager<ReturnConsignOrderResponseModel>();
 
         List<ReturnOrderDetail> ReturnConsignList = new List<ReturnOrderDetail>();
 
@@ -76,17 +76,15 @@ namespace SelteFen.Pages
                 objProvision.TerminalSerialNumber = Constraints.Session.TerminalSerialNumber;
                 objProvision.TraceNo = 0;
                 objProvision.TrackId = Guid.NewGuid();
-                var date = DateTime.Now;
-                objProvision.TransactionDateTime = Functions.DateTimeToStringConverter(date);
+                objProvision.TransactionDateTime = Functions.DateTimeToStringConverter(DateTime.Now);
                 objProvision.Username = Constraints.Session.Username;
                 // A null result is reported as a service connection problem rather than a server
                 // error.
-                var result = await manager1.Post<GetProvisionRequestModel>("GetProvision", objProvision, Constraints.BaseServiceEndpoint);
+                var result = await provisionManager.Post<GetProvisionRequestModel>("GetProvision", objProvision, Constraints.BaseServiceEndpoint);
                 if (result != null)
                 {
                     if (result.Status == 0)
                     {
-                        var ProvisionId = result.ProvisionId;
 
                         ReturnConsignOrderRequestModel objOrder = new ReturnConsignOrderRequestModel();
                         objOrder.Username = Constraints.Session.Username;
@@ -101,8 +99,7 @@ namespace SelteFen.Pages
                         objOrder.ReserveInfo = "";
                         objOrder.TraceNo = 0;
                         objOrder.TrackId = Guid.NewGuid();
-                        var date2 = DateTime.Now;
-                        objOrder.TransactionDateTime = Functions.DateTimeToStringConverter(date2);
+                        objOrder.TransactionDateTime = Functions.DateTimeToStringConverter(DateTime.Now);
                         // The order is sent only after GetProvision returns Status 0, and it
                         // carries that call's ProvisionId as a string.
                         objOrder.ProvisionId = result.ProvisionId.ToString();
@@ -111,15 +108,15 @@ namespace SelteFen.Pages
 
                         // On any platform other than iOS or Android, TerminalOsType keeps its
                         // default value.
-                        if (Device.RuntimePlatform == "iOS")
+                        if (Device.RuntimePlatform == Device.iOS)
                         {
                             objOrder.TerminalOsType = TerminalOsType.iOS;
                         }
-                        else if (Device.RuntimePlatform == "Android")
+                        else if (Device.RuntimePlatform == Device.Android)
                         {
                             objOrder.TerminalOsType = TerminalOsType.Android;
                         }
-                        var resultOrder = await manager2.Post<ReturnConsignOrderRequestModel>("ReturnConsignOrder", objOrder, Constraints.BaseServiceEndpoint);
+                        var resultOrder = await orderManager.Post<ReturnConsignOrderRequestModel>("ReturnConsignOrder", objOrder, Constraints.BaseServiceEndpoint);
                         if (resultOrder != null)
                         {
                             if (resultOrder.Status == 0)

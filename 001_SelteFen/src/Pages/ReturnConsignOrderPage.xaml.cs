@@ -26,8 +26,8 @@ namespace SelteFen.Pages
 
         private AccordionView view;
 
-        ServiceManager<GetPhysicalStockResponseModel> manager1 = new ServiceManager<GetPhysicalStockResponseModel>();
-        ServiceManager<ReturnConsignOrderResponseModel> manager2 = new ServiceManager<ReturnConsignOrderResponseModel>();
+        ServiceManager<GetPhysicalStockResponseModel> stockManager = new ServiceManager<GetPhysicalStockResponseModel>();
+        ServiceManager<ReturnConsignOrderResponseModel> returnOrderManager = new ServiceManager<ReturnConsignOrderResponseModel>();
 
         ViewModel viewModel = new ViewModel();
 
@@ -53,10 +53,9 @@ namespace SelteFen.Pages
                 request.TerminalSerialNumber = Session.TerminalSerialNumber;
                 request.TraceNo = 0;
                 request.TrackId = Guid.NewGuid();
-                DateTime dateNow = DateTime.Now;
-                request.TransactionDateTime = Functions.DateTimeToStringConverter(dateNow, false);
+                request.TransactionDateTime = Functions.DateTimeToStringConverter(DateTime.Now, false);
 
-                var resultProduct = await manager1.Post("GetPhysicalStock", request, BaseServiceEndpoint);
+                var resultProduct = await stockManager.Post("GetPhysicalStock", request, BaseServiceEndpoint);
 
                 // Only a successful status with at least one stock row builds the list. If every
                 // row has Quantity 0 or less, the list ends up empty and no alert is shown.

@@ -188,7 +188,7 @@ namespace SelteFen.Pages
                     await DisplayAlert(AppResources.warningInfo, AppResources.warningServiceConnection, AppResources.warningOk);
                 }
             }
-            catch (Exception exx)
+            catch (Exception ex)
             {
                 await UIHelper.SetLoading(false);
             }
@@ -223,12 +223,12 @@ namespace SelteFen.Pages
             var productJSON = CrossSettings.Current.GetValueOrDefault("Products", null);
             if (!string.IsNullOrEmpty(productJSON))
             {
-                List<ProductCategory> products = JsonConvert.DeserializeObject<List<Models.ProductCategory>>(productJSON);
-                if (products == null)
+                List<ProductCategory> categories = JsonConvert.DeserializeObject<List<Models.ProductCategory>>(productJSON);
+                if (categories == null)
                     return null;
                 else
                 {
-                    foreach (ProductCategory productCategory in products)
+                    foreach (ProductCategory productCategory in categories)
                     {
                         try
                         {

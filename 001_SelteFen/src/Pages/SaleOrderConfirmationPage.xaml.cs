@@ -16,15 +16,15 @@ namespace SelteFen.Pages
         {
             base.OnAppearing();
         }
-        ServiceManager<GetProvisionResponseModel> manager1 = new ServiceManager<GetProvisionResponseModel>();
-        ServiceManager<SaleOrderResponseModel> manager2 = new ServiceManager<SaleOrderResponseModel>();
+        ServiceManager<GetProvisionResponseModel> provisionManager = new ServiceManager<GetProvisionResponseModel>();
+        ServiceManager<SaleOrderResponseModel> orderManager = new ServiceManager<SaleOrderResponseModel>();
 
-        string Merchant = "";
+        string merchantCode = "";
         public SaleOrderConfirmationPage(Position Position, string MerchantCode)
         {
             InitializeComponent();
 
-            Merchant = MerchantCode;
+            merchantCode = MerchantCode;
             // Padding scales with the screen. For example, a 360×640 device gets about 51.4 on
             // each side (360×1.5/10.5), 75.3 on top (640×2/17) and 131.8 at the bottom
             // (640×3.5/17).
@@ -53,7 +53,7 @@ namespace SelteFen.Pages
 
             // This hides any overlay still showing from the previous screen. The task is not
             // awaited, so the constructor does not wait for it.
-            var x = UIHelper.SetLoading(false,"");
+            UIHelper.SetLoading(false,"");
         }
         /// <summary>
         /// Runs when OK is tapped. It asks the server for a provision id, then submits the sale
@@ -68,65 +68,62 @@ namespace SelteFen.Pages
             await UIHelper.SetLoading(true, "");
             try
             {
-                GetProvisionRequestModel req = new GetProvisionRequestModel();
-                req.DealerCode = Constraints.Session.DealerCode;
-                req.DistributorCode = Constraints.Session.DistributorCode;
-                req.LanguageCode = Functions.LanguageCode();
-                req.Latitude = 0;
-                req.Longitude = 0;
-                req.Password = Constraints.Session.Password;
-                req.ReserveInfo = "";
-                req.TerminalCode = Constraints.Session.TerminalCode;
-                req.TerminalSerialNumber = Constraints.Session.TerminalSerialNumber;
-                req.TraceNo = 0;
-                req.TrackId = Guid.NewGuid();
-                DateTime now = DateTime.Now;
-                req.TransactionDateTime = Functions.DateTimeToStringConverter(now, false);
-                req.Username = Constraints.Session.Username;
-                var result = await manager1.Post<GetProvisionRequestModel>("GetProvision", req, Constraints.BaseServiceEndpoint);
+                GetProvisionRequestModel provisionRequest = new GetProvisionRequestModel();
+                provisionRequest.DealerCode = Constraints.Session.DealerCode;
+                provisionRequest.DistributorCode = Constraints.Session.DistributorCode;
+                provisionRequest.LanguageCode = Functions.LanguageCode();
+                provisionRequest.Latitude = 0;
+                provisionRequest.Longitude = 0;
+                provisionRequest.Password = Constraints.Session.Password;
+                provisionRequest.ReserveInfo = "";
+                provisionRequest.TerminalCode = Constraints.Session.TerminalCode;
+                provisionRequest.TerminalSerialNumber = Constraints.Session.TerminalSerialNumber;
+                provisionRequest.TraceNo = 0;
+                provisionRequest.TrackId = Guid.NewGuid();
+                provisionRequest.TransactionDateTime = Functions.DateTimeToStringConverter(DateTime.Now, false);
+                provisionRequest.Username = Constraints.Session.Username;
+                var result = await provisionManager.Post<GetProvisionRequestModel>("GetProvision", provisionRequest, Constraints.BaseServiceEndpoint);
                 if (result != null)
                 {
                     // A status of 0 means success. For any other status the server's own message
                     // is shown, and no sale order is sent.
                     if (result.Status == 0)
                     {
-                        long provisionId = result.ProvisionId;
 
                         //Process for SaleOrder
-                        SaleOrderRequestModel req1 = new SaleOrderRequestModel();
-                        req1.Username = Constraints.Session.Username;
-                        req1.Password = Constraints.Session.Password;
-                        req1.DealerCode = Constraints.Session.DealerCode;
-                        req1.TerminalCode = Constraints.Session.TerminalCode;
-                        req1.TerminalSerialNumber = Constraints.Session.TerminalSerialNumber;
-                        req1.LanguageCode = Functions.LanguageCode();
-                        req1.DistributorCode = "";
-                        req1.Latitude = 0;
-                        req1.Longitude = 0;
-                        req1.ReserveInfo = "";
-                        req1.TraceNo = 0;
-                        req1.TrackId = Guid.NewGuid();
-                        DateTime now1 = DateTime.Now;
-                        req1.TransactionDateTime = Functions.DateTimeToStringConverter(now1, false);
+                        SaleOrderRequestModel orderRequest = new SaleOrderRequestModel();
+                        orderRequest.Username = Constraints.Session.Username;
+                        orderRequest.Password = Constraints.Session.Password;
+                        orderRequest.DealerCode = Constraints.Session.DealerCode;
+                        orderRequest.TerminalCode = Constraints.Session.TerminalCode;
+                        orderRequest.TerminalSerialNumber = Constraints.Session.TerminalSerialNumber;
+                        orderRequest.LanguageCode = Functions.LanguageCode();
+                        orderRequest.DistributorCode = "";
+                        orderRequest.Latitude = 0;
+                        orderRequest.Longitude = 0;
+                        orderRequest.ReserveInfo = "";
+                        orderRequest.TraceNo = 0;
+                        orderRequest.TrackId = Guid.NewGuid();
+                        orderRequest.TransactionDateTime = Functions.DateTimeToStringConverter(DateTime.Now, false);
                         // The sale order is tied to the provision id returned by the first call,
                         // sent as a string.
-                        req1.ProvisionId = result.ProvisionId.ToString();
-                        req1.OwnerDealerCode = Merchant;
+                        orderRequest.ProvisionId = result.ProvisionId.ToString();
+                        orderRequest.OwnerDealerCode = merchantCode;
                         // The order lines come from the shared Constraints.SaleOrderModel,
                         // prepared before this page opens.
-                        req1.OrderDetails = Constraints.SaleOrderModel;
-                        req1.ApplicationVersion = Constraints.ApplicationVersion;
+                        orderRequest.OrderDetails = Constraints.SaleOrderModel;
+                        orderRequest.ApplicationVersion = Constraints.ApplicationVersion;
                         // On any platform other than iOS or Android, TerminalOsType keeps its
                         // default value.
-                        if (Xamarin.Forms.Device.RuntimePlatform == "iOS")
+                        if (Xamarin.Forms.Device.RuntimePlatform == Device.iOS)
                         {
-                            req1.TerminalOsType = TerminalOsType.iOS;
+                            orderRequest.TerminalOsType = TerminalOsType.iOS;
                         }
-                        else if (Xamarin.Forms.Device.RuntimePlatform == "Android")
+                        else if (Xamarin.Forms.Device.RuntimePlatform == Device.Android)
                         {
-                            req1.TerminalOsType = TerminalOsType.Android;
+                            orderRequest.TerminalOsType = TerminalOsType.Android;
                         }
-                        var resultOrder = await manager2.Post<SaleOrderRequestModel>("SaleOrder", req1, Constraints.BaseServiceEndpoint);
+                        var resultOrder = await orderManager.Post<SaleOrderRequestModel>("SaleOrder", orderRequest, Constraints.BaseServiceEndpoint);
                         if (resultOrder != null)
                         {
                             if (resultOrder.Status == 0)

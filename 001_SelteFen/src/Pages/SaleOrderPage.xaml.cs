@@ -197,18 +197,18 @@ namespace SelteFen.Pages
         private string FindMerchantId(string MerchantName)
         {
             string merchantId = "";
-            string DealerMerchant = CrossSettings.Current.GetValueOrDefault("Merchants", (string)null);
+            string merchantsJson = CrossSettings.Current.GetValueOrDefault("Merchants", null);
 
-            if (!String.IsNullOrEmpty(DealerMerchant))
+            if (!String.IsNullOrEmpty(merchantsJson))
             {
-                List<Merchant> Merchant = JsonConvert.DeserializeObject<List<Merchant>>(DealerMerchant);
-                if (Merchant == null)
+                List<Merchant> merchants = JsonConvert.DeserializeObject<List<Merchant>>(merchantsJson);
+                if (merchants == null)
                     return null;
                 try
                 {
                     // List.Find returns null when no dealer name matches. Reading DealerCode then
                     // throws, and the catch turns that into a null id.
-                    merchantId = Merchant.Find(x => x.DealerName == MerchantName).DealerCode;
+                    merchantId = merchants.Find(x => x.DealerName == MerchantName).DealerCode;
                 }
                 catch (Exception e)
                 {
@@ -230,14 +230,14 @@ namespace SelteFen.Pages
         {
             Product product = new Product();
 
-            string ProductList = CrossSettings.Current.GetValueOrDefault("Products", (string)null);
+            string productsJson = CrossSettings.Current.GetValueOrDefault("Products", null);
 
-            if (!String.IsNullOrEmpty(ProductList))
+            if (!String.IsNullOrEmpty(productsJson))
             {
-                List<ProductCategory> productCategory = JsonConvert.DeserializeObject<List<ProductCategory>>(ProductList);
-                if (productCategory == null)
+                List<ProductCategory> categories = JsonConvert.DeserializeObject<List<ProductCategory>>(productsJson);
+                if (categories == null)
                     return null;
-                foreach (ProductCategory item in productCategory)
+                foreach (ProductCategory item in categories)
                 {
                     try
                     {
@@ -321,14 +321,14 @@ namespace SelteFen.Pages
                             // only such items therefore gives an empty accordion and no warning.
                             if (item.Quantity > 0)
                             {
-                                StackLayout sl = new StackLayout();
-                                sl.VerticalOptions = LayoutOptions.CenterAndExpand;
-                                sl.Orientation = StackOrientation.Horizontal;
-                                sl.HorizontalOptions = LayoutOptions.FillAndExpand;
+                                StackLayout stkSection = new StackLayout();
+                                stkSection.VerticalOptions = LayoutOptions.CenterAndExpand;
+                                stkSection.Orientation = StackOrientation.Horizontal;
+                                stkSection.HorizontalOptions = LayoutOptions.FillAndExpand;
                                 // The spacing is a third of the screen width, which pushes the two
                                 // radio buttons apart. For example, at width 360 the spacing is
                                 // 120.
-                                sl.Spacing = Constraints.DeviceWidth / 3;
+                                stkSection.Spacing = Constraints.DeviceWidth / 3;
                                 // Each row starts in "from-to" mode, with "one by one" unchecked.
                                 var fromTo = new CustomRadioButton();
                                 fromTo.Text = AppResources.lblFromTo;
@@ -337,8 +337,8 @@ namespace SelteFen.Pages
                                 oneByOne.Text = AppResources.lblOneByOne;
                                 oneByOne.IsChecked = false;
 
-                                sl.Children.Add(fromTo);
-                                sl.Children.Add(oneByOne);
+                                stkSection.Children.Add(fromTo);
+                                stkSection.Children.Add(oneByOne);
                                 Product product = FindProduct(item.Id);
                                 if (product != null)
                                 {
@@ -350,7 +350,7 @@ namespace SelteFen.Pages
                                             TitleSecond = product.Description,
                                             TitleThird = (item.Quantity).ToString(),
                                             Id = item.Id.ToString(),
-                                            stkSection = sl,
+                                            stkSection = stkSection,
                                         });
                                     }
                                     catch (Exception e)
@@ -370,7 +370,7 @@ namespace SelteFen.Pages
                                         TitleSecond = "",
                                         TitleThird = (item.Quantity).ToString(),
                                         Id = item.Id.ToString(),
-                                        stkSection = sl,
+                                        stkSection = stkSection,
                                     });
                                 }
 

@@ -50,32 +50,31 @@ namespace SelteFen.Pages {
 			if (!string.IsNullOrEmpty(entryTop.Text)) {
 				await UIHelper.SetLoading(true, "");
 				try {
-					var Login = new GetSerialTrackingReportRequestModel();
-					Login.Username = Constraints.Session.Username;
-					Login.Password = Constraints.Session.Password;
-					Login.DealerCode = Constraints.Session.DealerCode;
-					Login.TerminalCode = Constraints.Session.TerminalCode;
-					Login.TerminalSerialNumber = Constraints.Session.TerminalSerialNumber;
-					Login.LanguageCode = Functions.LanguageCode();
-					Login.DistributorCode = "";
-					Login.Latitude = (0);
-					Login.Longitude = (0);
-					Login.ReserveInfo = "";
-					Login.TraceNo = (0);
-					Login.TrackId = (Guid.NewGuid());
-					DateTime now = DateTime.Now;
+					var request = new GetSerialTrackingReportRequestModel();
+					request.Username = Constraints.Session.Username;
+					request.Password = Constraints.Session.Password;
+					request.DealerCode = Constraints.Session.DealerCode;
+					request.TerminalCode = Constraints.Session.TerminalCode;
+					request.TerminalSerialNumber = Constraints.Session.TerminalSerialNumber;
+					request.LanguageCode = Functions.LanguageCode();
+					request.DistributorCode = "";
+					request.Latitude = (0);
+					request.Longitude = (0);
+					request.ReserveInfo = "";
+					request.TraceNo = (0);
+					request.TrackId = (Guid.NewGuid());
 					// The transaction time is the device's local time.
-					Login.TransactionDateTime = Functions.DateTimeToStringConverter(now, false);
-					Login.SerialNumber = entryTop.Text;
+					request.TransactionDateTime = Functions.DateTimeToStringConverter(DateTime.Now, false);
+					request.SerialNumber = entryTop.Text;
 					// The serial number is sent exactly as the entry holds it. OnEntryChanged has
 					// already reduced it to ASCII letters and digits.
-					var loginResult = await manager.Post<GetSerialTrackingReportRequestModel>("GetSerialTrackingReport", Login, Constraints.BaseServiceEndpoint);
-					if (loginResult != null) {
-						if (loginResult.Status == 0) {
+					var reportResult = await manager.Post<GetSerialTrackingReportRequestModel>("GetSerialTrackingReport", request, Constraints.BaseServiceEndpoint);
+					if (reportResult != null) {
+						if (reportResult.Status == 0) {
 							// A null or empty report gets the same warning as a failed status,
 							// with no navigation.
-							if (loginResult.SerialTrackingReport != null && loginResult.SerialTrackingReport.Count > 0) {
-								await this.Navigation.PushAsync(new StockReportPage(loginResult.SerialTrackingReport));
+							if (reportResult.SerialTrackingReport != null && reportResult.SerialTrackingReport.Count > 0) {
+								await this.Navigation.PushAsync(new StockReportPage(reportResult.SerialTrackingReport));
 							}
 							else {
 								await this.DisplayAlert(AppResources.warningInfo, AppResources.warningStockReport, AppResources.warningOk);
@@ -88,7 +87,7 @@ namespace SelteFen.Pages {
 							// These response codes count as a rejected session. The warning is
 							// awaited first, so the user sees it before the page is swapped for
 							// sign-in.
-							if ((loginResult.ResponseCode == "USR0001") || (loginResult.ResponseCode == "USR0006") || (loginResult.ResponseCode == "USR0008") || (loginResult.ResponseCode == "USR0009") || (loginResult.ResponseCode == "USR0010")) {
+							if ((reportResult.ResponseCode == "USR0001") || (reportResult.ResponseCode == "USR0006") || (reportResult.ResponseCode == "USR0008") || (reportResult.ResponseCode == "USR0009") || (reportResult.ResponseCode == "USR0010")) {
 								Xamarin.Forms.Application.Current.MainPage = new NavigationPage(new LoginPage());
 							}
 						}
@@ -110,8 +109,8 @@ namespace SelteFen.Pages {
 		}
 		async void OnCameraTapped(object sender, EventArgs args) {
 			try {
-				var isCameraAvailable = await Plugin.Permissions.CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Camera);
-				if (Device.RuntimePlatform == "iOS") {
+				var cameraStatus = await Plugin.Permissions.CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Camera);
+				if (Device.RuntimePlatform == Device.iOS) {
 					var options = new MobileBarcodeScanningOptions() {
 						TryHarder = true,
 						TryInverted = true,
@@ -119,7 +118,7 @@ namespace SelteFen.Pages {
 					};
 					var scanPage = new ZXingScannerPage(options);                    
 
-					if (isCameraAvailable == PermissionStatus.Granted) {
+					if (cameraStatus == PermissionStatus.Granted) {
 						await this.Navigation.PushAsync(scanPage);
 					} else {
 						var result = await Plugin.Permissions.CrossPermissions.Current.RequestPermissionsAsync(new Permission[] { Permission.Camera });
@@ -155,7 +154,7 @@ namespace SelteFen.Pages {
 				} else {
 					var scanPage = new ZXingScannerPage();
 
-					if (isCameraAvailable == PermissionStatus.Granted) {
+					if (cameraStatus == PermissionStatus.Granted) {
 						await this.Navigation.PushAsync(scanPage);
 					} else {
 						var result = await Plugin.Permissions.CrossPermissions.Current.RequestPermissionsAsync(new Permission[] { Permission.Camera });

@@ -53,8 +53,7 @@ namespace SelteFen.Pages
                 req.TerminalSerialNumber = Constraints.Session.TerminalSerialNumber;
                 req.TraceNo = 0;
                 req.TrackId = Guid.NewGuid();
-                DateTime dt = DateTime.Now;
-                req.TransactionDateTime = Functions.DateTimeToStringConverter(dt, false);
+                req.TransactionDateTime = Functions.DateTimeToStringConverter(DateTime.Now, false);
 
                 GetPhysicalStockResponseModel result = await manager.Post<GetPhysicalStockRequestModel>("GetPhysicalStock", req, Constraints.BaseServiceEndpoint);
 				// Only Status 0 counts as success. Any other status with a response shows the
@@ -127,13 +126,13 @@ namespace SelteFen.Pages
 					ListItemWidth = width
 				});
 
-				foreach (DealerProductStock X in List)
+				foreach (DealerProductStock stock in List)
 				{
 					// Items with zero or negative quantity are skipped. Items missing from the
 					// cached catalogue are skipped too.
-					if (X.Quantity > 0)
+					if (stock.Quantity > 0)
 					{
-                        Product item = FindItem(X.Id);
+                        Product item = FindItem(stock.Id);
 
                         try
 						{
@@ -143,7 +142,7 @@ namespace SelteFen.Pages
                                 // shows as 25, and 2500 as 2.5.
                                 model.Add(new ProductModel
                                 {
-                                    ItemLeft = X.Quantity.ToString(),
+                                    ItemLeft = stock.Quantity.ToString(),
                                     ItemMid = item.Description,
                                     ItemRight = Functions.CurrencyFormat((item.Amount / 1000).ToString()),
                                     ListItemHeight = height,
@@ -166,11 +165,11 @@ namespace SelteFen.Pages
 					ListItemWidth = width
 				});
 
-				foreach (DealerProductStock X in List)
+				foreach (DealerProductStock stock in List)
 				{
-					if (X.Quantity > 0)
+					if (stock.Quantity > 0)
 					{
-                        Product item = FindItem(X.Id);
+                        Product item = FindItem(stock.Id);
 
                         try
 						{
@@ -180,7 +179,7 @@ namespace SelteFen.Pages
                                 {
                                     ItemLeft = Functions.CurrencyFormat((item.Amount / 1000).ToString()),
                                     ItemMid = item.Description,
-                                    ItemRight = X.Quantity.ToString(),
+                                    ItemRight = stock.Quantity.ToString(),
                                     ListItemHeight = height,
                                     ListItemWidth = width
                                 });
@@ -204,20 +203,20 @@ namespace SelteFen.Pages
 
             if (!string.IsNullOrEmpty(cache))
             {
-                List<ProductCategory> obj = JsonConvert.DeserializeObject<List<ProductCategory>>(cache);
+                List<ProductCategory> categories = JsonConvert.DeserializeObject<List<ProductCategory>>(cache);
 
-                if (obj == null)
+                if (categories == null)
                 {
                     return null;
                 }
 
-                foreach (ProductCategory M in obj)
+                foreach (ProductCategory category in categories)
                 {
                     try
                     {
                         // A category whose Products is null throws here. That is treated as no
                         // match, and the search goes on to the next category.
-                        foundItem = M.Products.Find(x => x.Id == Id);
+                        foundItem = category.Products.Find(x => x.Id == Id);
                     }
                     catch (Exception) { foundItem = null; }
 
