@@ -39,9 +39,9 @@ namespace SelteFen.Pages
             // cached it is empty. Only DealerName is offered for search, and the code is looked up
             // again on selection.
             var _merchantlist = JsonConvert.DeserializeObject<System.Collections.Generic.List<Merchant>>(Plugin.Settings.CrossSettings.Current.GetValueOrDefault("Merchants", "")) ?? new System.Collections.Generic.List<Merchant>();
-            foreach (var _merchant in _merchantlist)
+            foreach (var merchant in _merchantlist)
             {
-                _merchantNamesList.Add(_merchant.DealerName);
+                _merchantNamesList.Add(merchant.DealerName);
             }
 
             picker.DataSource = _merchantNamesList;
@@ -103,8 +103,7 @@ namespace SelteFen.Pages
                     request.TerminalSerialNumber = Constraints.Session.TerminalSerialNumber;
                     request.TraceNo = 0;
                     request.TrackId = Guid.NewGuid();
-                    var rightNow = DateTime.Now;
-                    request.TransactionDateTime = Functions.DateTimeToStringConverter(rightNow);
+                    request.TransactionDateTime = Functions.DateTimeToStringConverter(DateTime.Now);
                     request.Username = Constraints.Session.Username;
 
                     request.OwnerDealerCode = _merchant;
@@ -147,9 +146,8 @@ namespace SelteFen.Pages
                     await DisplayAlert(AppResources.warningInfo, AppResources.warningMissingField, AppResources.warningOk);
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                _ = e;
                 await UIHelper.SetLoading(false,"");
                 await DisplayAlert(AppResources.warningInfo, AppResources.warningWrong, AppResources.warningOk);
             }
@@ -158,13 +156,13 @@ namespace SelteFen.Pages
         string FindMerchantId(string MerchantName)
         {
             string DealerCode = "";
-            var _merchants = Plugin.Settings.CrossSettings.Current.GetValueOrDefault("Merchants", null);
+            var merchantsJson = Plugin.Settings.CrossSettings.Current.GetValueOrDefault("Merchants", null);
             // A missing or empty "Merchants" setting yields null, which the caller treats as no
             // selection.
-            if (!string.IsNullOrEmpty(_merchants))
+            if (!string.IsNullOrEmpty(merchantsJson))
             {
-                var tempdata = JsonConvert.DeserializeObject<System.Collections.Generic.List<Merchant>>(_merchants);
-                if (tempdata==null)
+                var merchantList = JsonConvert.DeserializeObject<System.Collections.Generic.List<Merchant>>(merchantsJson);
+                if (merchantList==null)
                 {
                     return null;
                 }
@@ -173,7 +171,7 @@ namespace SelteFen.Pages
                 {
                     // Find returns null when no merchant has this exact DealerName. The
                     // dereference then throws, and the catch turns that into a null code.
-                    DealerCode = tempdata.Find(x => x.DealerName == MerchantName).DealerCode;
+                    DealerCode = merchantList.Find(x => x.DealerName == MerchantName).DealerCode;
 
                 }
                 catch (Exception)
@@ -193,12 +191,12 @@ namespace SelteFen.Pages
 
         async void OnEditorChanged(object sender, TextChangedEventArgs e)
         {
-            var CustomEditor = sender as CustomControls.CustomEditor;
+            var editor = sender as CustomControls.CustomEditor;
             if (Constraints.Language == "Arabic")
             {
                 // In Arabic mode, emoji (surrogate pairs starting with D83C or D83D) and the
                 // U+2600–U+26FF symbol block are removed, while Arabic letters stay.
-                var valArabic = Regex.Replace(CustomEditor.Text, @"\uD83C[\uDF00-\uDFFF]|\uD83D[\uDC00-\uDEFF]|[\u2600-\u26FF]", "");
+                var valArabic = Regex.Replace(editor.Text, @"\uD83C[\uDF00-\uDFFF]|\uD83D[\uDC00-\uDEFF]|[\u2600-\u26FF]", "");
                 if (valArabic.Length > 1000)
                 {
                     await DisplayAlert(AppResources.warningInfo, AppResources.warningCharLimit, AppResources.warningOk);
@@ -210,19 +208,19 @@ namespace SelteFen.Pages
                 // Assigning Text raises TextChanged again. On that pass the text is already
                 // filtered and within 1000 characters, so the handler produces the same value and
                 // stops.
-                CustomEditor.Text = valArabic;
+                editor.Text = valArabic;
             }
             else if (Constraints.Language == "English")
             {
                 // In English mode, every run of non-ASCII characters is removed, including Arabic
                 // letters and all emoji.
-                var valEnglish = Regex.Replace(CustomEditor.Text, @"[^\u0000-\u007F]+", "");
+                var valEnglish = Regex.Replace(editor.Text, @"[^\u0000-\u007F]+", "");
                 if (valEnglish.Length > 1000)
                 {
                     await DisplayAlert(AppResources.warningInfo, AppResources.warningCharLimit, AppResources.warningOk);
                     valEnglish = valEnglish.Substring(0, 1000);
                 }
-                CustomEditor.Text = valEnglish;
+                editor.Text = valEnglish;
             }
         }
     }

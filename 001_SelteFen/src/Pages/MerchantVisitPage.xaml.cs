@@ -34,7 +34,7 @@ namespace SelteFen.Pages
         public MerchantVisitPage()
         {
             InitializeComponent();
-            List<String> PickerFormat = new List<string>();
+            List<String> merchantNames = new List<string>();
             // Each side gets 1.7/9.5 of the width. For example, a width of 380 gives 68 on the
             // left and 68 on the right.
             stkTop.Padding = new Thickness(Constraints.DeviceWidth*1.7/9.5, 10, Constraints.DeviceWidth * 1.7 / 9.5, 10);
@@ -45,15 +45,15 @@ namespace SelteFen.Pages
 
 
             // "Merchants" holds a JSON array of merchants; with none cached the list is empty.
-            var RStr = CrossSettings.Current.GetValueOrDefault<String>("Merchants", "");
-            List<Merchant> MList = JsonConvert.DeserializeObject<List<Merchant>>(RStr) ?? new List<Merchant>();
-            foreach (Merchant m in MList)
+            var merchantsJson = CrossSettings.Current.GetValueOrDefault<String>("Merchants", "");
+            List<Merchant> merchants = JsonConvert.DeserializeObject<List<Merchant>>(merchantsJson) ?? new List<Merchant>();
+            foreach (Merchant m in merchants)
             {
-                PickerFormat.Add(m.DealerName);
+                merchantNames.Add(m.DealerName);
             }
             // Only names are listed, so the merchant code is always recovered later by an exact
             // name lookup.
-            picker.DataSource = PickerFormat;
+            picker.DataSource = merchantNames;
 
             picker.SuggestionMode = SuggestionMode.StartsWith;
             picker.ShowSuggestionsOnFocus = true;
@@ -78,7 +78,7 @@ namespace SelteFen.Pages
         async void OnSubmitTapped(object sender, EventArgs args)
         {
             var selectedMerchant = picker.SelectedValue?.ToString();
-            bool ret=false;
+            bool startSurvey=false;
             if (String.IsNullOrEmpty(selectedMerchant))
             {
                 await DisplayAlert(AppResources.warningInfo, AppResources.warningMissingField, AppResources.warningOk);
@@ -93,16 +93,16 @@ namespace SelteFen.Pages
             {
                 try
                 {
-                    // If the dialog throws, ret stays false and the visit is logged directly
+                    // If the dialog throws, startSurvey stays false and the visit is logged directly
                     // instead of starting the survey.
-                    ret = await DisplayAlert(AppResources.warningInfo, AppResources.warningSurveyCont, AppResources.warningAccept, AppResources.warningDecline);
+                    startSurvey = await DisplayAlert(AppResources.warningInfo, AppResources.warningSurveyCont, AppResources.warningAccept, AppResources.warningDecline);
                 }
                 catch (Exception ex)
                 {
 
                 }
 
-                if (ret)
+                if (startSurvey)
                 {
                     // yes answer
                     surveyModel = new Survey();
@@ -122,8 +122,7 @@ namespace SelteFen.Pages
 
                         for (int i = 0; i < 3; i++)
                         {
-                            var allItem = new SurveyItem();
-                            items.Add(allItem);
+                            items.Add(new SurveyItem());
                         }
 
                         sPage.Items = items.ToArray();
@@ -154,9 +153,9 @@ namespace SelteFen.Pages
                     await UIHelper.SetLoading(true);
                     try
                     {
-                        var saveUserLocationServiceManager = new ServiceManager<SetDealerActivityResponseModel>();
+                        var setDealerActivityServiceManager = new ServiceManager<SetDealerActivityResponseModel>();
 
-                        var saveUserLocationRequestModel = new SetDealerActivityRequestModel()
+                        var setDealerActivityRequestModel = new SetDealerActivityRequestModel()
                         {
                             DealerCode = Constraints.Session.DealerCode,
                             DistributorCode = Constraints.Session.DistributorCode,
@@ -175,7 +174,7 @@ namespace SelteFen.Pages
                             OwnerDealerCode = merchantCode
                         };
 
-                        var result = await saveUserLocationServiceManager.Post<SetDealerActivityRequestModel>("SetDealerActivity", saveUserLocationRequestModel, Constraints.BaseServiceEndpoint);
+                        var result = await setDealerActivityServiceManager.Post<SetDealerActivityRequestModel>("SetDealerActivity", setDealerActivityRequestModel, Constraints.BaseServiceEndpoint);
 
                         if (result != null)
                         {
@@ -236,12 +235,12 @@ namespace SelteFen.Pages
         void OnPickerSelectedValue(object sender, Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs e)
         {
 
-            String _InGivenString= picker.SelectedValue?.ToString();
-            var n = FindMerchantId(_InGivenString);
-            if (!string.IsNullOrEmpty(n))
+            String merchantName= picker.SelectedValue?.ToString();
+            var merchantCode = FindMerchantId(merchantName);
+            if (!string.IsNullOrEmpty(merchantCode))
             {
                 // _merchant keeps its previous code when the new name has no match.
-                _merchant = n;
+                _merchant = merchantCode;
             }
         }
 
@@ -249,12 +248,12 @@ namespace SelteFen.Pages
         {
             
             string retCode="";
-            var RStr = CrossSettings.Current.GetValueOrDefault<String>("Merchants");
+            var merchantsJson = CrossSettings.Current.GetValueOrDefault<String>("Merchants");
 
-            if(!string.IsNullOrEmpty(RStr))
+            if(!string.IsNullOrEmpty(merchantsJson))
             {
-                List<Merchant> MList = JsonConvert.DeserializeObject<List<Merchant>>(RStr);
-                if (MList == null)
+                List<Merchant> merchants = JsonConvert.DeserializeObject<List<Merchant>>(merchantsJson);
+                if (merchants == null)
                     return null;
 
                 try
@@ -262,7 +261,7 @@ namespace SelteFen.Pages
                     // Find returns null when no merchant has this name, so .DealerCode throws and
                     // the catch turns that into a null code. When names repeat, the first stored
                     // match wins.
-                    retCode = MList.Find(x => x.DealerName == MerchantName).DealerCode;
+                    retCode = merchants.Find(x => x.DealerName == MerchantName).DealerCode;
                 }
                 catch (Exception ex)
                 {

@@ -65,13 +65,13 @@ namespace SelteFen.Pages
         {
             var listView = (ListView)sender;
             if (listView.SelectedItem!=null) {
-                ListReportModel list = (ListReportModel)e.SelectedItem;
+                ListReportModel selected = (ListReportModel)e.SelectedItem;
                 if (Constraints.Language == "Arabic")
                 {
                     // Arabic captions are stored in ImageName, so the lookup uses it here. These
                     // strings must match CreateModel exactly, or a tap opens nothing and only
                     // clears the selection.
-                    switch (list.ImageName)
+                    switch (selected.ImageName)
                     {
                         case "إجمالي تقرير الأسهم":
                             await UIHelper.SetLoading(true, "");
@@ -89,7 +89,7 @@ namespace SelteFen.Pages
                 }
                 else
                 {
-                    switch (list.Text)
+                    switch (selected.Text)
                     {
                         case "Total Stock Report":
                             await UIHelper.SetLoading(true, "");

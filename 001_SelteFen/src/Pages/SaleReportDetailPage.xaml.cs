@@ -17,23 +17,23 @@ namespace SelteFen.Pages
         {
             base.OnAppearing();
         }
-        public SaleReportDetailPage(List<SalesReport> List)
+        public SaleReportDetailPage(List<SalesReport> salesReports)
         {
             this.InitializeComponent();
             NavigationPage.SetBackButtonTitle(this, "");
-            CreateStockList(List);
+            CreateSaleReportList(salesReports);
             // ItemsSource binds to ".", so the list shows this collection directly.
             this.BindingContext = model;
             if (Constraints.Language == "Arabic")
             {
                 // Turning the whole stack 180 degrees around the Y axis mirrors the horizontal
                 // layout for Arabic, together with the reversed column order built in
-                // CreateStockList.
+                // CreateSaleReportList.
                 stkMain.RotateYTo(-180);
             }
             UIHelper.SetLoading(false, "");
         }
-        private void CreateStockList(List<SalesReport> List)
+        private void CreateSaleReportList(List<SalesReport> salesReports)
         {
             // The 20 matches the 10-unit padding on each side of a row, split over five columns; a
             // 360-wide screen gives 68 per column.
@@ -54,7 +54,7 @@ namespace SelteFen.Pages
                     ListItemHeight = height,
                     ListItemWidth = width,
                 });
-                foreach (SalesReport item in List)
+                foreach (SalesReport item in salesReports)
                 {
                     // Lines with zero or negative quantity are left out.
                     if (item.Quantity > 0)
@@ -85,7 +85,7 @@ namespace SelteFen.Pages
                     ListItemHeight = height,
                     ListItemWidth = width,
                 });
-                foreach (SalesReport item in List)
+                foreach (SalesReport item in salesReports)
                 {
                     if (item.Quantity > 0)
                     {

@@ -134,8 +134,7 @@ namespace SelteFen.Pages
 				requestModel.TerminalSerialNumber = Constraints.Session.TerminalSerialNumber;
 				requestModel.TraceNo = 0;
 				requestModel.TrackId = Guid.NewGuid();
-				DateTime now = DateTime.Now;
-				requestModel.TransactionDateTime = Functions.DateTimeToStringConverter(now, false);
+				requestModel.TransactionDateTime = Functions.DateTimeToStringConverter(DateTime.Now, false);
 				requestModel.Username = Constraints.Session.Username;
 				requestModel.OwnerDealerCode = "";
 				GetSalesReportResponseModel result = await serviceManager.Post("GetSalesReport", requestModel, Constraints.BaseServiceEndpoint);

@@ -119,10 +119,10 @@ namespace SelteFen.Pages
                     // digits and the decimal point, so "12.5" stays and a space cannot be typed.
                     // Setting txt.Text raises TextChanged again; the second pass finds
                     // nothing to remove, so the recursion stops after one more call.
-                    string oldtext = Regex.Replace(txt.Text, @"[^\u0000-\u007F]+", "");
-                    if (!string.IsNullOrEmpty(oldtext))
-                    { oldtext = Regex.Replace(oldtext, @"[^a-zA-Z0-9.]", ""); }
-                    txt.Text = oldtext;
+                    string filteredText = Regex.Replace(txt.Text, @"[^\u0000-\u007F]+", "");
+                    if (!string.IsNullOrEmpty(filteredText))
+                    { filteredText = Regex.Replace(filteredText, @"[^a-zA-Z0-9.]", ""); }
+                    txt.Text = filteredText;
 
                 }
                 if (Constraints.Language == "Arabic")
@@ -130,8 +130,8 @@ namespace SelteFen.Pages
                     // Arabic mode removes only emoji (surrogate pairs in the two listed
                     // high-surrogate blocks) and symbols in U+2600–U+26FF; Arabic letters, digits
                     // and punctuation are kept unchanged.
-                    string oldtext = Regex.Replace(txt.Text, @"\uD83C[\uDF00-\uDFFF]|\uD83D[\uDC00-\uDEFF]|[\u2600-\u26FF]", "");
-                    txt.Text = oldtext;
+                    string filteredText = Regex.Replace(txt.Text, @"\uD83C[\uDF00-\uDFFF]|\uD83D[\uDC00-\uDEFF]|[\u2600-\u26FF]", "");
+                    txt.Text = filteredText;
 
                 }
             }
@@ -146,16 +146,16 @@ namespace SelteFen.Pages
             {
                 if (Constraints.Language == "English")
                 {
-                    string oldtext = Regex.Replace(txt.Text, @"[^\u0000-\u007F]+", "");
-                    if (!string.IsNullOrEmpty(oldtext))
-                    { oldtext = Regex.Replace(oldtext, @"[^a-zA-Z0-9.]", ""); }
-                    txt.Text = oldtext;
+                    string filteredText = Regex.Replace(txt.Text, @"[^\u0000-\u007F]+", "");
+                    if (!string.IsNullOrEmpty(filteredText))
+                    { filteredText = Regex.Replace(filteredText, @"[^a-zA-Z0-9.]", ""); }
+                    txt.Text = filteredText;
 
                 }
                 if (Constraints.Language == "Arabic")
                 {
-                    string oldtext = Regex.Replace(txt.Text, @"\uD83C[\uDF00-\uDFFF]|\uD83D[\uDC00-\uDEFF]|[\u2600-\u26FF]", "");
-                    txt.Text = oldtext;
+                    string filteredText = Regex.Replace(txt.Text, @"\uD83C[\uDF00-\uDFFF]|\uD83D[\uDC00-\uDEFF]|[\u2600-\u26FF]", "");
+                    txt.Text = filteredText;
 
                 }
             }
@@ -170,16 +170,16 @@ namespace SelteFen.Pages
             {
                 if (Constraints.Language == "English")
                 {
-                    string oldtext = Regex.Replace(txt.Text, @"[^\u0000-\u007F]+", "");
-                    if (!string.IsNullOrEmpty(oldtext))
-                    { oldtext = Regex.Replace(oldtext, @"[^a-zA-Z0-9.]", ""); }
-                    txt.Text = oldtext;
+                    string filteredText = Regex.Replace(txt.Text, @"[^\u0000-\u007F]+", "");
+                    if (!string.IsNullOrEmpty(filteredText))
+                    { filteredText = Regex.Replace(filteredText, @"[^a-zA-Z0-9.]", ""); }
+                    txt.Text = filteredText;
 
                 }
                 if (Constraints.Language == "Arabic")
                 {
-                    string oldtext = Regex.Replace(txt.Text, @"\uD83C[\uDF00-\uDFFF]|\uD83D[\uDC00-\uDEFF]|[\u2600-\u26FF]", "");
-                    txt.Text = oldtext;
+                    string filteredText = Regex.Replace(txt.Text, @"\uD83C[\uDF00-\uDFFF]|\uD83D[\uDC00-\uDEFF]|[\u2600-\u26FF]", "");
+                    txt.Text = filteredText;
 
                 }
             }

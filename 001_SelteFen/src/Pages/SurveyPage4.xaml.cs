@@ -122,11 +122,10 @@ namespace SelteFen.Pages
             {
                 if (Constraints.Language == "English")
                 {
-                    String str, regString;
-                    str = oEntry.Text;
+                    String regString;
                     // Strips non-ASCII first, then anything that is not a letter, digit or decimal
                     // point. So "12.5 KD" becomes "12.5KD": only the space is lost.
-                    regString = Regex.Replace(str, @"[^\u0000-\u007F]+", string.Empty);
+                    regString = Regex.Replace(oEntry.Text, @"[^\u0000-\u007F]+", string.Empty);
                     if (!string.IsNullOrEmpty(regString))
                     {
                         regString = Regex.Replace(regString, @"[^a-zA-Z0-9.]", string.Empty);
@@ -137,11 +136,10 @@ namespace SelteFen.Pages
                 {
                     // Only emoji surrogate pairs and the U+2600–U+26FF symbol block are removed.
                     // Arabic letters, digits and punctuation pass through unchanged.
-                    string pattern2 = @"(\uD83C[\uDF00-\uDFFF]|\uD83D[\uDC00-\uDEFF]|[\u2600-\u26FF])";
+                    string emojiPattern = @"(\uD83C[\uDF00-\uDFFF]|\uD83D[\uDC00-\uDEFF]|[\u2600-\u26FF])";
                     string replacement = @"";
-                    Regex rgx2 = new Regex(pattern2);
-                    var result2 = rgx2.Replace(oEntry.Text, replacement);
-                    oEntry.Text = result2;
+                    Regex emojiRegex = new Regex(emojiPattern);
+                    oEntry.Text = emojiRegex.Replace(oEntry.Text, replacement);
                 }
             }
         }
@@ -156,9 +154,8 @@ namespace SelteFen.Pages
             {
                 if (Constraints.Language == "English")
                 {
-                    String str, regString;
-                    str = oEntry.Text;
-                    regString = Regex.Replace(str, @"[^\u0000-\u007F]+", string.Empty);
+                    String regString;
+                    regString = Regex.Replace(oEntry.Text, @"[^\u0000-\u007F]+", string.Empty);
                     if (!string.IsNullOrEmpty(regString))
                     {
                         regString = Regex.Replace(regString, @"[^a-zA-Z0-9.]", string.Empty);
@@ -167,11 +164,10 @@ namespace SelteFen.Pages
                 }
                 if (Constraints.Language == "Arabic")
                 {
-                    string pattern2 = @"(\uD83C[\uDF00-\uDFFF]|\uD83D[\uDC00-\uDEFF]|[\u2600-\u26FF])";
+                    string emojiPattern = @"(\uD83C[\uDF00-\uDFFF]|\uD83D[\uDC00-\uDEFF]|[\u2600-\u26FF])";
                     string replacement = @"";
-                    Regex rgx2 = new Regex(pattern2);
-                    var result2 = rgx2.Replace(oEntry.Text, replacement);
-                    oEntry.Text = result2;
+                    Regex emojiRegex = new Regex(emojiPattern);
+                    oEntry.Text = emojiRegex.Replace(oEntry.Text, replacement);
                 }
             }
         }
@@ -186,9 +182,8 @@ namespace SelteFen.Pages
             {
                 if (Constraints.Language == "English")
                 {
-                    String str, regString;
-                    str = oEntry.Text;
-                    regString = Regex.Replace(str, @"[^\u0000-\u007F]+", string.Empty);
+                    String regString;
+                    regString = Regex.Replace(oEntry.Text, @"[^\u0000-\u007F]+", string.Empty);
                     if (!string.IsNullOrEmpty(regString))
                     {
                         regString = Regex.Replace(regString, "[^a-zA-Z0-9.]", string.Empty);
@@ -197,11 +192,10 @@ namespace SelteFen.Pages
                 }
                 if (Constraints.Language == "Arabic")
                 {
-                    string pattern2 = @"(\uD83C[\uDF00-\uDFFF]|\uD83D[\uDC00-\uDEFF]|[\u2600-\u26FF])";
+                    string emojiPattern = @"(\uD83C[\uDF00-\uDFFF]|\uD83D[\uDC00-\uDEFF]|[\u2600-\u26FF])";
                     string replacement = @"";
-                    Regex rgx2 = new Regex(pattern2);
-                    var result2 = rgx2.Replace(oEntry.Text, replacement);
-                    oEntry.Text = result2;
+                    Regex emojiRegex = new Regex(emojiPattern);
+                    oEntry.Text = emojiRegex.Replace(oEntry.Text, replacement);
                 }
             }
         }

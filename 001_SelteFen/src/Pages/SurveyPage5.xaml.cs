@@ -104,7 +104,7 @@ namespace SelteFen.Pages
         }
 
 
-        async void OnBackTapped(object sender, EventArgs argss)
+        async void OnBackTapped(object sender, EventArgs args)
         {
             // Answers are saved before leaving so the next page sees them in the shared survey;
             // they are only written on Back or Next.

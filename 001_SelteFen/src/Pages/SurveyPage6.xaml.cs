@@ -120,15 +120,15 @@ namespace SelteFen.Pages
                 {
                     // English input is cut to ASCII first, then to letters, digits and the decimal
                     // point. For example, "12.5 JD" becomes "12.5JD", so spaces cannot be entered.
-                    var withoutWhitespace = Regex.Replace(entry.Text, @"[^\u0000-\u007F]+", string.Empty);
-                    if (!string.IsNullOrEmpty(withoutWhitespace))
+                    var filteredText = Regex.Replace(entry.Text, @"[^\u0000-\u007F]+", string.Empty);
+                    if (!string.IsNullOrEmpty(filteredText))
                     {
-                        withoutWhitespace = Regex.Replace(withoutWhitespace, "[^a-zA-Z0-9.]", "");
+                        filteredText = Regex.Replace(filteredText, "[^a-zA-Z0-9.]", "");
                     }
                     // Assigning Text here raises TextChanged again. The second pass finds nothing
                     // left to strip and writes the same string, so the recursion ends after one
                     // extra call.
-                    entry.Text = withoutWhitespace;
+                    entry.Text = filteredText;
                 }
                 // disable emoji in Arabic
                 if (Constraints.Language == "Arabic")
@@ -136,8 +136,8 @@ namespace SelteFen.Pages
                     // Arabic input keeps everything except emoji in these surrogate-pair blocks
                     // and the U+2600–U+26FF symbols. Digits, punctuation and Arabic letters pass
                     // through unchanged.
-                    var withoutWhitespace = Regex.Replace(entry.Text, @"(\uD83C[\uDF00-\uDFFF])|(\uD83D[\uDC00-\uDEFF])|[\u2600-\u26FF]", string.Empty);
-                    entry.Text = withoutWhitespace;
+                    var filteredText = Regex.Replace(entry.Text, @"(\uD83C[\uDF00-\uDFFF])|(\uD83D[\uDC00-\uDEFF])|[\u2600-\u26FF]", string.Empty);
+                    entry.Text = filteredText;
                 }
 
             }
@@ -151,18 +151,18 @@ namespace SelteFen.Pages
             {
                 if (Constraints.Language == "English")
                 {
-                    var withoutWhitespace = Regex.Replace(entry.Text, @"[^\u0000-\u007F]+", string.Empty);
-                    if (!string.IsNullOrEmpty(withoutWhitespace))
+                    var filteredText = Regex.Replace(entry.Text, @"[^\u0000-\u007F]+", string.Empty);
+                    if (!string.IsNullOrEmpty(filteredText))
                     {
-                        withoutWhitespace = Regex.Replace(withoutWhitespace, "[^a-zA-Z0-9.]", "");
+                        filteredText = Regex.Replace(filteredText, "[^a-zA-Z0-9.]", "");
                     }
-                    entry.Text = withoutWhitespace;
+                    entry.Text = filteredText;
                 }
                 // disable emoji in Arabic
                 if (Constraints.Language == "Arabic")
                 {
-                    var withoutWhitespace = Regex.Replace(entry.Text, @"(\uD83C[\uDF00-\uDFFF])|(\uD83D[\uDC00-\uDEFF])|[\u2600-\u26FF]", string.Empty);
-                    entry.Text = withoutWhitespace;
+                    var filteredText = Regex.Replace(entry.Text, @"(\uD83C[\uDF00-\uDFFF])|(\uD83D[\uDC00-\uDEFF])|[\u2600-\u26FF]", string.Empty);
+                    entry.Text = filteredText;
                 }
             }
         }
@@ -175,18 +175,18 @@ namespace SelteFen.Pages
             {
                 if (Constraints.Language == "English")
                 {
-                    var withoutWhitespace = Regex.Replace(entry.Text, @"[^\u0000-\u007F]+", string.Empty);
-                    if (!string.IsNullOrEmpty(withoutWhitespace))
+                    var filteredText = Regex.Replace(entry.Text, @"[^\u0000-\u007F]+", string.Empty);
+                    if (!string.IsNullOrEmpty(filteredText))
                     {
-                        withoutWhitespace = Regex.Replace(withoutWhitespace, "[^a-zA-Z0-9.]", "");
+                        filteredText = Regex.Replace(filteredText, "[^a-zA-Z0-9.]", "");
                     }
-                    entry.Text = withoutWhitespace;
+                    entry.Text = filteredText;
                 }
                 // disable emoji in Arabic
                 if (Constraints.Language == "Arabic")
                 {
-                    var withoutWhitespace = Regex.Replace(entry.Text, @"(\uD83C[\uDF00-\uDFFF])|(\uD83D[\uDC00-\uDEFF])|[\u2600-\u26FF]", string.Empty);
-                    entry.Text = withoutWhitespace;
+                    var filteredText = Regex.Replace(entry.Text, @"(\uD83C[\uDF00-\uDFFF])|(\uD83D[\uDC00-\uDEFF])|[\u2600-\u26FF]", string.Empty);
+                    entry.Text = filteredText;
                 }
             }
         }

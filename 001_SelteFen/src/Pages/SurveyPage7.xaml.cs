@@ -127,9 +127,9 @@ namespace SelteFen.Pages
         async void OnMainPageTapped(object sender, EventArgs args)
         {
             //Confirm Exit Survey
-            var warningMessage = await DisplayAlert(AppResources.warningInfo, AppResources.warningExitSurvey, AppResources.warningAccept, AppResources.warningDecline);
+            var accepted = await DisplayAlert(AppResources.warningInfo, AppResources.warningExitSurvey, AppResources.warningAccept, AppResources.warningDecline);
             //Go Main Page
-            if (warningMessage == true)
+            if (accepted == true)
             {
                 //Change MainPage
                 Application.Current.MainPage = new MasterPage(new MainPage());

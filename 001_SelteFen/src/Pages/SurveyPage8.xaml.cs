@@ -78,7 +78,7 @@ namespace SelteFen.Pages
 
                 try
                 {
-                    var _setDealerActivityResponseModel = new ServiceManager<SetDealerActivityResponseModel>();
+                    var serviceManager = new ServiceManager<SetDealerActivityResponseModel>();
                     var reserveInfoStr = CreateReserveInfo();
 
                     var setDealerActivityRequestModel = new SetDealerActivityRequestModel()
@@ -100,7 +100,7 @@ namespace SelteFen.Pages
                         OwnerDealerCode = _surveyModel.SurveyMerchant
                     };
 
-                    var result = await _setDealerActivityResponseModel.Post<SetDealerActivityRequestModel>("SetDealerActivity", setDealerActivityRequestModel, Constraints.BaseServiceEndpoint);
+                    var result = await serviceManager.Post<SetDealerActivityRequestModel>("SetDealerActivity", setDealerActivityRequestModel, Constraints.BaseServiceEndpoint);
                     if (result != null)
                     {
                         if (result.Status == 0)
@@ -162,7 +162,7 @@ namespace SelteFen.Pages
                 // 2, 4 and 6 supply Y/N availability, pages 1, 3 and 5 supply prices, and item 0,
                 // 1 and 2 follow the VIVA, Ooredoo, Zain order of the keys. The survey must
                 // therefore have at least seven pages of three items each, or the indexer throws.
-                var reserveInfoPageOne = reserveinfo_str.Replace("{0}", BooleanToStringConverter(_surveyModel.Pages[0].Items[0].Availability)).
+                var filledReserveInfo = reserveinfo_str.Replace("{0}", BooleanToStringConverter(_surveyModel.Pages[0].Items[0].Availability)).
                                                          Replace("{1}", BooleanToStringConverter(_surveyModel.Pages[0].Items[1].Availability)).
                                                          Replace("{2}", BooleanToStringConverter(_surveyModel.Pages[0].Items[2].Availability)).
                                                          Replace("{3}", String.IsNullOrEmpty(_surveyModel.Pages[1].Items[0].Price) ? "" : JsonText(_surveyModel.Pages[1].Items[0].Price)).
@@ -186,9 +186,9 @@ namespace SelteFen.Pages
                                                          Replace("{21}", String.IsNullOrEmpty(_surveyModel.Notes) ? "" : JsonText(_surveyModel.Notes));
                 // Any exception above leaves reserveInfo as the empty string, so a request can
                 // still go out with an empty ReserveInfo.
-                if (!string.IsNullOrEmpty(reserveInfoPageOne))
+                if (!string.IsNullOrEmpty(filledReserveInfo))
                 {
-                    reserveInfo = reserveInfoPageOne;
+                    reserveInfo = filledReserveInfo;
                 }
             }
             catch (Exception)
@@ -215,31 +215,31 @@ namespace SelteFen.Pages
         /// </summary>
         private string BooleanToStringConverter(bool val)
         {
-            string strrr = "";
+            string yesNo = "";
             if (val == true)
             {
-                strrr = "Y";
+                yesNo = "Y";
             }
             else
             {
-                strrr = "N";
+                yesNo = "N";
             }
-            return strrr;
+            return yesNo;
         }
 
         /// <summary>
-        /// Setting CustomEditor.Text inside this handler raises TextChanged again. The second pass
+        /// Setting editor.Text inside this handler raises TextChanged again. The second pass
         /// finds nothing left to strip and nothing over the limit, so the value settles.
         /// </summary>
         async void OnEditorChanged(object sender, TextChangedEventArgs e)
         {
-            var CustomEditor = sender as CustomEditor;
+            var editor = sender as CustomEditor;
 
             if (Constraints.Language == "Arabic")
             {
                 // Strips surrogate pairs in two emoji ranges and the U+2600 to U+26FF symbol
                 // block, but keeps Arabic letters.
-                var val = Regex.Replace(CustomEditor.Text, @"\uD83C[\uDF00-\uDFFF]|\uD83D[\uDC00-\uDEFF]|[\u2600-\u26FF]", "");//remove emoji
+                var val = Regex.Replace(editor.Text, @"\uD83C[\uDF00-\uDFFF]|\uD83D[\uDC00-\uDEFF]|[\u2600-\u26FF]", "");//remove emoji
                 // The limit is counted in UTF-16 chars after stripping. Text longer than 1000 is
                 // cut to its first 1000 chars.
                 if (val.Length > 1000)
@@ -247,20 +247,20 @@ namespace SelteFen.Pages
                     await DisplayAlert(AppResources.warningInfo, AppResources.warningCharLimit, AppResources.warningOk);
                     val = val.Substring(0, 1000);
                 }
-                CustomEditor.Text = val;
+                editor.Text = val;
             }
 
             if (Constraints.Language == "English")
             {
                 // Keeps only 7-bit ASCII, so Arabic text and emoji are both dropped in English
                 // mode.
-                var val = Regex.Replace(CustomEditor.Text, @"[^\u0000-\u007F]+", "");//remove all special(non - English) chars
+                var val = Regex.Replace(editor.Text, @"[^\u0000-\u007F]+", "");//remove all special(non - English) chars
                 if (val.Length > 1000)
                 {
                     await DisplayAlert(AppResources.warningInfo, AppResources.warningCharLimit, AppResources.warningOk);
                     val = val.Substring(0, 1000);
                 }
-                CustomEditor.Text = val;
+                editor.Text = val;
             }
         }
     }
