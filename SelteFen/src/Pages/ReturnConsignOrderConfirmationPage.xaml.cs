@@ -85,7 +85,6 @@ namespace SelteFen.Pages
                 {
                     if (result.Status == 0)
                     {
-
                         ReturnConsignOrderRequestModel objOrder = new ReturnConsignOrderRequestModel();
                         objOrder.Username = Constraints.Session.Username;
                         objOrder.Password = Constraints.Session.Password;

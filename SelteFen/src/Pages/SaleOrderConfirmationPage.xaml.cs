@@ -89,7 +89,6 @@ namespace SelteFen.Pages
                     // is shown, and no sale order is sent.
                     if (result.Status == 0)
                     {
-
                         //Process for SaleOrder
                         SaleOrderRequestModel orderRequest = new SaleOrderRequestModel();
                         orderRequest.Username = Constraints.Session.Username;
